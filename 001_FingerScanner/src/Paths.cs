@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using dradavo.Desktop.FingerScanner.BLL.General.Writelog;
+using static dradavo.Desktop.FingerScanner.BLL.General.Writelog;
 
 /// <summary>
 /// Contains paths to the template folders of each scanner and to the transaction log folders. Also creates the template folders if neccessary

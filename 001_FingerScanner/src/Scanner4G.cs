@@ -1,6 +1,6 @@
 using dradavo.Desktop.FingerScanner.BLL.Abstract;
 using dradavo.Desktop.FingerScanner.BLL.Extension.Methods;
-using dradavo.Desktop.FingerScanner.BLL.General.Writelog;
+using static dradavo.Desktop.FingerScanner.BLL.General.Writelog;
 using dradavo.Desktop.FingerScanner.BLL.PushPull;
 using dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic;
 using dradavo.Desktop.FingerScanner.BLL.Scanners;

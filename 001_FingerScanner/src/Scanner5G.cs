@@ -93,7 +93,7 @@ public class Scanner5G : Scanner
             // Excluded users are read back from the reader before it is wiped, so they can be
             // stored again afterwards. Without this step, the clear would also remove them.
             var userList = new RecordSet();
-            var exclusionlist = TemplateExclusion.GetList();
+            TemplateExclusion.GetList();
             Writelog.Log.add_log("Retrieve excluded");
             //loop each id to know valid fp and preserve it
             foreach (var tempid in TemplateExclusion.List)

@@ -1,6 +1,6 @@
 using dradavo.Desktop.FingerScanner;
 using dradavo.Desktop.FingerScanner.BLL.Abstract;
-using dradavo.Desktop.FingerScanner.BLL.General.Writelog;
+using static dradavo.Desktop.FingerScanner.BLL.General.Writelog;
 using dradavo.Desktop.FingerScanner.BLL.Scanners;
 using dradavo.Desktop.FingerScanner.Configuration;
 using dradavo.Desktop.FingerScanner.Configuration.Server;

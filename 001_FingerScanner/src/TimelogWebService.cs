@@ -1,4 +1,3 @@
-using dradavo.Desktop.FingerScanner.Events;
 using dradavo.Desktop.FingerScanner.TimelogService;
 using System.ServiceModel;
 using System.ServiceModel.Channels;

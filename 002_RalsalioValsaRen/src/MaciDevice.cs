@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using System.Net;
 using Ralsalio.ValsaRen.Maci;
 using Ralsalio.RalsalioAcquisition;
+using FingerEventStatus = Ralsalio.ValsaRen.Maci.FingerEventStatus;
 
 namespace Ralsalio.ValsaRen
 {

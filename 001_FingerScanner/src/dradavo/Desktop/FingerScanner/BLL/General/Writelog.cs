@@ -29,7 +29,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.General
 
         public void add_log(string message)
         {
-            string path = AppConfig.InstallationPath + "\\TransactionLogs\\daily\\" + DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString() + "-" + DateTime.Now.Day.ToString() + ".dat";
+            string path = Paths.Daily() + DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString() + "-" + DateTime.Now.Day.ToString() + ".dat";
             string line = DateTime.Now.ToLongTimeString() + " - " + message;
             using (StreamWriter writer = new StreamWriter(path, true))
             {

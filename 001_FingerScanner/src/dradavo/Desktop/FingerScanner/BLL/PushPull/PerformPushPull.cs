@@ -2,7 +2,6 @@ using dradavo.Desktop.FingerScanner.BLL.Extension.Methods;
 using dradavo.Desktop.FingerScanner.BLL.General;
 using dradavo.Desktop.FingerScanner.BLL.PushPull.PushPullMain;
 using dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic;
-using dradavo.Desktop.FingerScanner.BLL.SNTPClient;
 using dradavo.Desktop.FingerScanner.PPService;
 using System;
 using System.Collections.Generic;
@@ -358,11 +357,11 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
             {
                 if (AppConfig.TemplateBatch == 0)
                 {
-                    templatesFromServer = ppcommands.GetAllTemplatesFromServer(ReaderID, AppConfig.TemplateSyncConfigAllOrNew, out clearAllExisting, BioDataType);
+                    templatesFromServer = ppcommands.GetAllTemplatesFromServer(ReaderID, AppConfig.TemplateSyncConfigAllOrNew, ref clearAllExisting, BioDataType);
                 }
                 else
                 {
-                    List<int> bioDataIDs = ppcommands.GetContactBioDataIDs(ReaderID, AppConfig.TemplateSyncConfigAllOrNew, out clearAllExisting, BioDataType);
+                    List<int> bioDataIDs = ppcommands.GetContactBioDataIDs(ReaderID, AppConfig.TemplateSyncConfigAllOrNew, ref clearAllExisting, BioDataType);
                     if (bioDataIDs.Count > 0)
                     {
                         ITemplateManager tempMgr = new TemplateManager(null);

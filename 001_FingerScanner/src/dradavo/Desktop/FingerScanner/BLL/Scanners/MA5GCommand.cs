@@ -4,6 +4,7 @@ using dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic;
 using dradavo.Desktop.FingerScanner.PPService;
 using log4net;
 using Ralsalio.ValsaRen.Maci;
+using Status = Ralsalio.ValsaRen.Maci.Status;
 using System;
 using System.Collections.Generic;
 using System.Linq;

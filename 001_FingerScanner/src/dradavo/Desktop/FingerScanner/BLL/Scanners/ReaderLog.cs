@@ -1,5 +1,5 @@
 using dradavo.Desktop.FingerScanner.BLL.Extension.Methods;
-using dradavo.Desktop.FingerScanner.BLL.General.Writelog;
+using static dradavo.Desktop.FingerScanner.BLL.General.Writelog;
 using System;
 using System.Linq;
 using System.Text;

@@ -7,6 +7,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
     using dradavo.Desktop.FingerScanner.PPService;
     using dradavo.Desktop.FingerScanner.BLL.Abstract;
     using dradavo.Desktop.FingerScanner.BLL.General;
+    using dradavo.Desktop.FingerScanner.BLL.Extension.Methods;
     using dradavo.Desktop.FingerScanner.BLL.PushPull;
     using dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic;
     using Ralsalio.ValsaRen.Maci;
@@ -600,6 +601,28 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
         public override void UpdateReaderList(List<Template> readerList, Template serverTemplate)
         {
             Get.UpdateReaderList(readerList, serverTemplate);
+        }
+
+        /// <summary>
+        /// Lists the user's finger files in the Reader folder, each with the access level of its template.
+        /// </summary>
+        public override List<UserTemplate> GetTemplateIndexesById(uint templateid)
+        {
+            List<UserTemplate> list = new List<UserTemplate>();
+            var files = FolderTemplate.GetFolderTemplateList(Paths.Reader(currentReader.ScannerIDString), GetBiodataFormat(), GetBiodataType(), new Template() { TemplateId = templateid });
+            foreach (var item in files)
+            {
+                string filePath = Paths.Reader(currentReader.ScannerIDString) + string.Format("{0}_{1}{2}", item.TemplateId, item.FingerIndex, GetBiodataFormat());
+                BasicFP fp = HelperFunc.DeserializeFromBinary<BasicFP>(filePath.ConvertFromTem());
+                int accessType = (int)fp.UserRole;
+                list.Add(new UserTemplate() { TemplateId = item.TemplateId, FingerIndex = item.FingerIndex, BioDataType = item.BioDataType, UserAccessLevel = accessType, UserAccessString = SigmaAccessLevels.Get()[accessType] });
+            }
+            return list;
+        }
+
+        public override bool UpdateTemplateAccessLevel(UserTemplate selectedTemplate, List<Template> userTemplateList, int newRole)
+        {
+            return Get.UpdateTemplateAccessLevel(selectedTemplate, userTemplateList, newRole);
         }
 
         #endregion

@@ -115,6 +115,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Extension.Methods
             int size = Marshal.SizeOf(template);            
             byte[] arrTemplate = new byte[size];
             IntPtr ptr = Marshal.AllocHGlobal(size);
+            Marshal.Copy(arrTemplate, 0, ptr, size);
             // fDeleteOld is true on a freshly allocated block that holds nothing to release.
             Marshal.StructureToPtr(template, ptr, true);
             Marshal.Copy(ptr, arrTemplate, 0, size);

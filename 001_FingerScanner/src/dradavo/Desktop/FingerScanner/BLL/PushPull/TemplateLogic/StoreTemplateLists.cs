@@ -5,7 +5,6 @@ using dradavo.Desktop.FingerScanner.BLL.General;
 using dradavo.Desktop.FingerScanner.BLL.Abstract;
 using System.ServiceModel;
 using dradavo.Desktop.FingerScanner.PPService;
-using dradavo.Config;
 
 
 

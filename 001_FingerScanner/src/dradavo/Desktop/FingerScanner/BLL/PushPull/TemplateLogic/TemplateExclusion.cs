@@ -1,4 +1,3 @@
-using dradavo.Config;
 using dradavo.Desktop.FingerScanner.BLL.General;
 using System;
 using System.Collections.Generic;
