@@ -7,8 +7,9 @@ if ! command -v mono >/dev/null; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete
 fi
 dotnet build FingerScanner.slnx -nologo -v q
+gcc -shared -fPIC -O2 -o stubs/WinPaths/libwinpaths.so stubs/WinPaths/winpaths.c -ldl
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
-export MONO_IOMAP=all
+export MONO_IOMAP=all LD_PRELOAD=$PWD/stubs/WinPaths/libwinpaths.so
 status=0
 mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
     tests/FingerScanner.Tests/bin/Debug/net48/FingerScanner.Tests.dll -parallel none | tee /tmp/xunit-$$.log || status=$?

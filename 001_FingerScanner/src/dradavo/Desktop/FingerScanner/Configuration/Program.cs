@@ -19,6 +19,7 @@ namespace dradavo.Desktop.FingerScanner.Configuration
             // Save writes the file only; RefreshSection makes later
             // ConfigurationManager.AppSettings reads in this process see the new value.
             ConfigurationManager.RefreshSection(c.AppSettings.SectionInformation.Name);
+            MonoConfiguration.Refresh();
         }
         public static void SaveInteger(string key, object value)
         {           
@@ -29,6 +30,7 @@ namespace dradavo.Desktop.FingerScanner.Configuration
             config.AppSettings.Settings[key].Value = tempInteger.ToString();
             config.Save(ConfigurationSaveMode.Modified);
             ConfigurationManager.RefreshSection(config.AppSettings.SectionInformation.Name);
+            MonoConfiguration.Refresh();
         }
         public static void SaveText(string key, object value)
         {
@@ -37,6 +39,7 @@ namespace dradavo.Desktop.FingerScanner.Configuration
             c.AppSettings.Settings[key].Value = value.ToString();
             c.Save(ConfigurationSaveMode.Modified);
             ConfigurationManager.RefreshSection(c.AppSettings.SectionInformation.Name);
+            MonoConfiguration.Refresh();
         }
     }
 
