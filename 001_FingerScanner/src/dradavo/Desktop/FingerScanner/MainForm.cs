@@ -93,12 +93,6 @@ namespace dradavo.Desktop.FingerScanner
             if (lstReaders.Items.Count > 0)
                 lstReaders.SelectedIndex = 0;
 
-            var firstScanner = ScannerDictionary.Get().Values.FirstOrDefault();
-            if (firstScanner != null)
-                foreach (var level in firstScanner.GetAccessLevels())
-                    cboLevel.Items.Add(new KeyValuePair<int, string>(level.Key, level.Value));
-            cboLevel.DisplayMember = "Value";
-
             AppConfig.IsServiceStarted = AppConfig.AutomaticStart;
             if (AppConfig.AutomaticStart)
             {
@@ -261,6 +255,10 @@ namespace dradavo.Desktop.FingerScanner
                 scanner.OpenConnection();
                 foundTemplates = scanner.GetTemplateIndexesById(userId);
                 foundTemplate = foundTemplates.FirstOrDefault();
+                cboLevel.Items.Clear();
+                foreach (var level in scanner.GetAccessLevels())
+                    cboLevel.Items.Add(new KeyValuePair<int, string>(level.Key, level.Value));
+                cboLevel.DisplayMember = "Value";
                 lblLevel.Text = foundTemplate == null ? "User not found" : foundTemplate.UserAccessString;
             }
             finally
