@@ -1,6 +1,8 @@
 using System.IO;
 using dradavo.Desktop.FingerScanner.Configuration;
 using dradavo.Desktop.FingerScanner.Configuration.Client;
+using dradavo.Desktop.FingerScanner.Configuration.Interface;
+using WorkforceServer;
 using dradavo.Desktop.FingerScanner.BLL.Scanners;
 using Xunit;
 
@@ -36,6 +38,29 @@ namespace FingerScanner.Tests
                 Assert.True(Directory.Exists(Paths.Export("2")));
                 Assert.True(Directory.Exists(Paths.Reader("3")));
                 Assert.Equal("3", AppConfig.DefaultScannerId);
+            }
+        }
+
+        [Fact]
+        public void ServerModeLoadsTheServersReadersLeavingOut4GAndIncompleteOnes()
+        {
+            using (var ws = new Workspace())
+            using (var server = new WorkforceServerHost())
+            {
+                ws.Set(AppconfigKeys.ScannerId, "");
+                ws.Set(AppconfigKeys.DsServerMode, "true");
+                var data = new WorkforceData();
+                data.Readers.Add(new ReaderEntry { Id = 1, ScannerXml = Reader("1", "5G", null) });
+                data.Readers.Add(new ReaderEntry { Id = 2, ScannerXml = Reader("2", "4G", "Off") });
+                data.Readers.Add(new ReaderEntry { Id = 3, ScannerXml = Reader("3", "5G", "On").Replace("<IpAddress>127.0.0.1</IpAddress>", "") });
+                server.Start(WorkforceServerHost.DefaultBaseAddress, data);
+
+                ScannerDictionary.Load(FactoryDsmode.GetInstace(), false);
+
+                var scanners = ScannerDictionary.Get();
+                Assert.Equal(new[] { "1" }, scanners.Keys);
+                Assert.IsType<Scanner5G>(scanners["1"]);
+                Assert.Equal(0, ScannerDictionary.Get("1").TaModeInt);
             }
         }
     }
