@@ -620,9 +620,23 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
             return list;
         }
 
+        /// <summary>
+        /// Hands on to Scanner5G, whose mock save copies the export files unchanged, then writes the
+        /// new role into the user's files in the Reader folder, the mock's device.
+        /// </summary>
         public override bool UpdateTemplateAccessLevel(UserTemplate selectedTemplate, List<Template> userTemplateList, int newRole)
         {
-            return Get.UpdateTemplateAccessLevel(selectedTemplate, userTemplateList, newRole);
+            if (!Get.UpdateTemplateAccessLevel(selectedTemplate, userTemplateList, newRole))
+                return false;
+            string folder = Paths.Reader(currentReader.ScannerIDString);
+            foreach (var item in FolderTemplate.GetFolderTemplateList(folder, GetBiodataFormat(), GetBiodataType(), selectedTemplate))
+            {
+                string filePath = folder + string.Format("{0}_{1}{2}", item.TemplateId, item.FingerIndex, GetBiodataFormat());
+                BasicFP fp = HelperFunc.DeserializeFromBinary<BasicFP>(filePath.ConvertFromTem());
+                fp.UserRole = (UserRights)newRole;
+                HelperFunc.SerializeToBinary(fp).SaveTemplateToDisk(filePath);
+            }
+            return true;
         }
 
         #endregion
