@@ -6,19 +6,22 @@ using System.Text;
 using System.Threading;
 using dradavo.Desktop.FingerScanner;
 using dradavo.Desktop.FingerScanner.BLL.Abstract;
+using dradavo.Desktop.FingerScanner.BLL.General;
+using dradavo.Desktop.FingerScanner.BLL.PushPull;
 using dradavo.Desktop.FingerScanner.BLL.PushPull.PushPullMain;
 using dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic;
 using dradavo.Desktop.FingerScanner.BLL.Scanners;
 using dradavo.Desktop.FingerScanner.Configuration;
 using dradavo.Desktop.FingerScanner.PPService;
+using WorkforceServer;
 using Xunit;
 
 namespace FingerScanner.Tests
 {
     /// <summary>
-    /// 4G readers on the VSeries stand-in (libVSeries.so): transaction log, clear reader and access
-    /// level, each through the program's own calls; the reader is seeded and read back through its
-    /// state file only.
+    /// 4G readers on the VSeries stand-in (libVSeries.so): push/pull sync (with the workforce server
+    /// stand-in), transaction log, clear reader and access level, each through the program's own
+    /// calls; the reader is seeded and read back through its state file only.
     /// </summary>
     public class Reader4GTests
     {
@@ -94,6 +97,48 @@ namespace FingerScanner.Tests
                 templates.Add(Tuple.Create(BitConverter.ToUInt32(raw, 0), (int)raw[65]), raw);
             }
             return templates;
+        }
+
+        [Fact]
+        public void SyncPushesReaderOnlyTemplatesStoresServerTemplatesAndReplacesTheFingersOfAMismatchedAdminLevel()
+        {
+            using (var ws = new Workspace())
+            using (var server = new WorkforceServerHost())
+            {
+                byte[] readerOnly = RawTemplate(1001, 0, 0), fromServer = RawTemplate(2002, 0, 0),
+                    userFinger = RawTemplate(3003, 0, 0), adminFinger = RawTemplate(3003, 1, 1);
+                var data = new WorkforceData();
+                data.Readers.Add(new ReaderEntry { Id = 5, ScannerXml = "<Scanner><ScannerID>5</ScannerID></Scanner>", UnitId = "Gate 5", DirIds = { 10 } });
+                foreach (uint employee in new uint[] { 1001, 2002, 3003 })
+                    data.Employees.Add(new EmployeeEntry { Id = employee, FirstName = "First", LastName = "Last" + employee, DirId = 10 });
+                data.Templates.Add(new TemplateEntry { RecordId = 1, EmployeeId = 2002, FingerIndex = 0, BioType = BioType.FingerPrintTemplate, Data = fromServer, Updated = new DateTime(2024, 1, 1) });
+                data.Templates.Add(new TemplateEntry { RecordId = 2, EmployeeId = 3003, FingerIndex = 1, BioType = BioType.FingerPrintTemplate, Data = adminFinger, Updated = new DateTime(2024, 1, 2) });
+                server.Start(WorkforceServerHost.DefaultBaseAddress, data);
+                // 1001 was enrolled on the reader only; 3003's user-level finger 0 came with an
+                // earlier sync (its file is in Export), the server now has an admin-level finger 1.
+                Seed(ws, TemplateLine(readerOnly), TemplateLine(userFinger));
+                var scanner = NewScanner();
+                File.WriteAllBytes(Paths.Export(Id) + "3003_0.tem", userFinger);
+
+                new ReaderData(scanner).GetReaderData();
+                Session(scanner, () => { new PerformPushPull(scanner).ReaderPushPullRoutine(); return 0; });
+
+                // extracted to New, pushed, then moved to Export
+                TemplateEntry pushed = server.Data.Templates.Single(t => t.EmployeeId == 1001);
+                Assert.Equal(Tuple.Create(0, BioType.FingerPrintTemplate), Tuple.Create(pushed.FingerIndex, pushed.BioType));
+                Assert.Equal(readerOnly, pushed.Data);
+                Assert.Empty(Directory.GetFiles(Paths.New(Id)));
+                Assert.Equal(new[] { "1001_0.tem", "2002_0.tem", "3003_1.tem" }, Directory.GetFiles(Paths.Export(Id)).Select(Path.GetFileName).OrderBy(n => n));
+                Assert.Equal(readerOnly, File.ReadAllBytes(Paths.Export(Id) + "1001_0.tem"));
+                // 3003_1 answered -28 (3003 held at admin level 0): StoreMismatchTemplateToReader
+                // removed 3003's other finger from the reader, disabled its file and stored 3003_1 again.
+                var reader = ReaderTemplates(ws);
+                Assert.Equal(new[] { Tuple.Create(1001u, 0), Tuple.Create(2002u, 0), Tuple.Create(3003u, 1) }, reader.Keys.OrderBy(k => k.Item1));
+                Assert.Equal(readerOnly, reader[Tuple.Create(1001u, 0)]);
+                Assert.Equal(fromServer, reader[Tuple.Create(2002u, 0)]);
+                Assert.Equal(adminFinger, reader[Tuple.Create(3003u, 1)]);
+                Assert.Equal(userFinger, File.ReadAllBytes(Paths.Disabled(Id) + "3003_0.tem"));
+            }
         }
 
         private static string[] LogFileLines(string answer)
