@@ -11,14 +11,13 @@ public class PushPullWebservice
     }
 
     /// <summary>
-    /// Builds a fresh client on every call and overwrites the shared field, so earlier callers keep
-    /// their own instance. The reader id travels as a "Key" address header in namespace "ns" on
+    /// Builds a fresh client on every call, so each caller keeps its own instance. The reader id travels as a "Key" address header in namespace "ns" on
     /// every message.
     /// </summary>
     public static PushPullExtClient GetClient(string readerID)
     {
         //Reassign new instance to resolve the client connection problem after the reader is reset.
-        newClient = new PushPullExtClient();
+        PushPullExtClient newClient = new PushPullExtClient();
         newClient.Endpoint.Address = new EndpointAddress(AppConfig.PushPullWebserviceAddress);
         EndpointAddressBuilder builder = new EndpointAddressBuilder(newClient.Endpoint.Address);
         builder.Headers.Add(AddressHeader.CreateAddressHeader("Key", "ns", readerID));

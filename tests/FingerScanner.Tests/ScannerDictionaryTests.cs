@@ -24,7 +24,7 @@ namespace FingerScanner.Tests
             {
                 ws.Set(AppconfigKeys.ScannerId, "");
                 ws.Set(AppconfigKeys.EnableMockServices, "true");
-                File.WriteAllText("Scanners.config", "<ScannerList>" + Reader("1", "5G", "On") + Reader("2", "4G", "Off")
+                File.WriteAllText("Scanners.config", "<ScannerList>" + Reader("1", "5G", "On").Replace("<PhotoAttendance>", "<PhotoAttendance FaceDetection=\"1\">") + Reader("2", "4G", "Off")
                     + Reader("3", "Mock", "Off") + Reader("4", "5G", null) + "</ScannerList>");
 
                 ScannerDictionary.Load(new Dsclient(), false);
@@ -35,6 +35,7 @@ namespace FingerScanner.Tests
                 Assert.IsType<Scanner4G>(scanners["2"]);
                 Assert.IsType<ScannerMock>(scanners["3"]);
                 Assert.Equal(1, ScannerDictionary.Get("1").TaModeInt);
+                Assert.Equal("1", ScannerDictionary.Get("1").PhotoAttendance.FaceDetectionValue);
                 Assert.True(Directory.Exists(Paths.Export("2")));
                 Assert.True(Directory.Exists(Paths.Reader("3")));
                 Assert.Equal("3", AppConfig.DefaultScannerId);

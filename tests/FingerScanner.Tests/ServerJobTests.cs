@@ -131,6 +131,27 @@ namespace FingerScanner.Tests
         }
 
         [Fact]
+        public void MockSyncOfAnEmptyReaderStoresItsExportFilesAndStopsTheDownloadDateAtTheLastTemplateWithBytes()
+        {
+            using (var ws = new Workspace())
+            {
+                ws.Set(AppconfigKeys.EnableMockServices, "true");
+                var scanner = Reader5GTests.NewScanner("Mock", "9");
+                var data = Serve(new[] { 9 }, Ada, Alan);
+                DateTime first = DateTime.Now.AddHours(-2);
+                data.Templates.Add(new TemplateEntry { RecordId = 1, EmployeeId = Ada, FingerIndex = 1, BioType = BioType.MaSigmaFPTemplate, Data = HelperFunc.SerializeToBinary(Fingers(Ada, UserRights.NoAdminRights).FpList[0]), Updated = first });
+                data.Templates.Add(new TemplateEntry { RecordId = 2, EmployeeId = Ada, FingerIndex = 2, BioType = BioType.MaSigmaFPTemplate, Updated = first.AddHours(1) });
+                WriteFiles(Paths.Export("9"), Alan, Fingers(Alan, UserRights.NoAdminRights));
+
+                Sync(scanner);
+
+                Assert.Equal(first, data.Readers[0].LastSyncDate);
+                Assert.Contains("200_2.pklite", Names(Paths.Reader("9")));
+                Assert.Empty(Names(Paths.Disabled("9")));
+            }
+        }
+
+        [Fact]
         public void UsersEnrolledOnOne5GReaderReachAnotherAfterBothSyncAndAPushRefusedForAnUnknownEmployeeIsDisabled()
         {
             using (var ws = new Workspace())
@@ -241,6 +262,10 @@ namespace FingerScanner.Tests
 
                 Assert.Equal("Unit = Gate 7 \r\nID = 7\r\nTemplates = 2\r\nConnected - 127.0.0.1\r\nTA Mode (F1, F2 Keys) - Off", text);
                 Assert.Equal(2, data.Readers[0].TemplateTotal);
+
+                data.Readers.Clear();
+                Assert.Null(reader.GetReaderData());
+                Assert.Equal("Unit = 7\r\nConnecting 127.0.0.1", reader.GetDisplayTextConnecting());
             }
         }
 

@@ -55,7 +55,7 @@ namespace FingerScanner.Tests
         }
 
         [Fact]
-        public void ExclusionListSkipsBlanksAndStopsAtTheFirstBadId()
+        public void ExclusionListSkipsBlanksAndBadIds()
         {
             using (var ws = new Workspace())
             {
@@ -67,7 +67,7 @@ namespace FingerScanner.Tests
                 ws.Set(AppconfigKeys.PPExclusionList, "5,x,7");
                 TemplateExclusion.List = null;
                 TemplateExclusion.GetList();
-                Assert.Equal(new uint[] { 5 }, TemplateExclusion.List);
+                Assert.Equal(new uint[] { 5, 7 }, TemplateExclusion.List);
                 TemplateExclusion.List = null;
             }
         }

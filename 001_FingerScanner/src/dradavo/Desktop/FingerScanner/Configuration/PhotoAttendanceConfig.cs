@@ -23,13 +23,13 @@ namespace dradavo.Desktop.FingerScanner.Configuration {
         internal void SetPhotoAttendace(XmlNode node) {
             PhotoAttendanceModeString = node.InnerText;
             // Any attribute makes both lookups run; a missing UserPhotoPolicy or FaceDetection
-            // attribute gives null, and InnerText then throws.
+            // attribute leaves its value null.
             if (node.Attributes != null && node.Attributes.Count > 0) {
-                UserPhotoPolicy = node.Attributes["UserPhotoPolicy"].InnerText;
+                UserPhotoPolicy = node.Attributes["UserPhotoPolicy"]?.InnerText;
             }
 
             if (node.Attributes != null && node.Attributes.Count > 0) {
-                FaceDetectionValue = node.Attributes["FaceDetection"].InnerText;
+                FaceDetectionValue = node.Attributes["FaceDetection"]?.InnerText;
             }
         }
 

@@ -104,7 +104,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.General
         /// <returns></returns>
         public string GetDisplayTextConnecting()
         {
-            var _unitId = Unit.UnitID;
+            var _unitId = Unit?.UnitID;
             string data = string.Empty;
 
             if (!string.IsNullOrEmpty(_unitId))

@@ -13,7 +13,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.General
         public static Writelog Log
         {
             get { return _log; }
-            set { value = _log;}
+            set { _log = value;}
         }
 
         public Color textcolor = Color.Black;

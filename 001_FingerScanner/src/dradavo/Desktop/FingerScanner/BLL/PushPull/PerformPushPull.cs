@@ -222,7 +222,9 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
                 if (AppConfig.IsArchiveUpdateTemplate)
                 {
                     List<Template> folderTemplateList = GetTemplateDifference();
-                    if (folderTemplateList.Count > 0)
+                    // With an empty reader list every export file would count as removed, so
+                    // nothing is moved in that case and the files are stored to the reader.
+                    if (folderTemplateList.Count > 0 && readerList.Count != 0)
                     {
                         //Moving inactive templates to disabled folder from export
                         Writelog.Log.add_log(string.Format("{0} templates are moving from export to disabled folder", folderTemplateList.Count));
@@ -397,11 +399,6 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
                                 templateByte = item.BioData;
                             }
                             Writelog.Log.add_log(string.Format("{0}_{1}", item.TemplateId, item.FingerIndex), false);
-                            
-                            // A null template increments the counter an extra time, on top of the
-                            // increment after the save.
-                            if (templateByte == null)
-                                fingerIndex++;
                                                        
                             string filePath = string.Format(Paths.Export(scannerActions.currentReader.ScannerIDString) + "{0}_{1}{2}", item.TemplateId, item.FingerIndex, scannerActions.GetBiodataFormat());
 

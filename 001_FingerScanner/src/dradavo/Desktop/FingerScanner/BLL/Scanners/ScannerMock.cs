@@ -225,8 +225,8 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 //Store fingerprint exclusion list
                 RecordSet deleteList = new RecordSet();
 
-                // The exclusion list is only collected and logged here. Nothing from it is written
-                // back to the Reader folder, so clearing everything removes excluded users too.
+                // Excluded users' files are left in the Reader folder, so clearing everything keeps
+                // them as the 5G clear stores them back.
                 TemplateExclusion.GetList();
                 Writelog.Log.add_log("Retrieve excluded");
                 foreach (var item in TemplateExclusion.List)
@@ -235,6 +235,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
 
                 //Clear all users 
                 List<string> fil = Directory.GetFiles(Paths.Reader(currentReader.ScannerIDString), string.Format("*{0}", GetBiodataFormat())).ToList();
+                fil.RemoveAll(file => TemplateExclusion.List.Any(id => Path.GetFileName(file).StartsWith(id + "_")));
                 Writelog.Log.add_log("Clear All");
                 // A limit of 0 deletes every file it is given, in one pass.
                 ClearReader(0, fil);
@@ -281,9 +282,8 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                     if (templateToRemoveList != null)
                         Array.ForEach(templateToRemoveList.ToArray(), templateToDelete =>
                         {
-                            // Drops every entry with the same TemplateId, including fingers that
-                            // were not in the removal list.
-                            readerList.RemoveAll(readerTemplate => readerTemplate.TemplateId == templateToDelete.TemplateId);
+                            // Drops only the removed finger, as only its file was deleted.
+                            readerList.RemoveAll(readerTemplate => readerTemplate.TemplateId == templateToDelete.TemplateId && readerTemplate.FingerIndex == templateToDelete.FingerIndex);
                         });
                 }
                 else

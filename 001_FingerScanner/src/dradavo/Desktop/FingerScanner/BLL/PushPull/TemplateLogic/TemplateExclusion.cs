@@ -23,8 +23,6 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic
 
         public static void GetList()
         {
-            // The list is assigned before loading, so a parse failure leaves a partly filled list
-            // that is never retried.
             if (List == null )
             {
                 List = new List<uint>();
@@ -43,9 +41,10 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic
                     // tolerated.
                     if (string.IsNullOrEmpty(key.Trim()))
                         continue;
-                    // A non-numeric or negative entry throws, which ends the loop. Ids after it
-                    // are then lost, and only the error is logged.
-                    List.Add(Convert.ToUInt32(key));
+                    // A non-numeric or negative entry is logged and skipped; the ids after it
+                    // are still read.
+                    try { List.Add(Convert.ToUInt32(key)); }
+                    catch (Exception ex) { Writelog.Log.add_log(ex.ToString()); }
                 }
             }
             catch (Exception ex)
