@@ -111,7 +111,8 @@ public class Scanner5G : Scanner
             Writelog.Log.add_log("Store exclusion list to reader");
             // Only excluded users found on the reader are restored; IDs the reader did not have
             // are not added.
-            SaveUserListToReader(userList);
+            if (!SaveUserListToReader(userList) && userList.Count() != 0)
+                Writelog.Log.add_log(string.Format("Error: store exclusion list to {0}", currentReader.ScannerIDString));
 
         }
         else
@@ -210,7 +211,6 @@ public class Scanner5G : Scanner
                 continue;
             }
 
-            templatelist.AddRange(exporttemplatefp);
             EmployeeRecord enrolee = null;
             try
             {
@@ -253,8 +253,9 @@ public class Scanner5G : Scanner
             }
 
             command.BuildUserRecordList(basicFpList, enrolee, exporttemplate.TemplateId.ToString(), userList);
-            // The template is added a second time here, after its finger files were added above,
-            // so the rollback below works on both.
+            // The finger files and the template are added only for a user queued here, so the
+            // rollback below works on both and leaves skipped employees alone.
+            templatelist.AddRange(exporttemplatefp);
             templatelist.Add(exporttemplate);
             PerformPushPull.IsReaderTemplateNeedUpdateWms = true;
             i++;
@@ -493,8 +494,8 @@ public class Scanner5G : Scanner
         }
 
         //replace with new rights
-        basicFpList.FpList[0].UserRole = (UserRights)newRights;
-        basicFpList.FpList[1].UserRole = (UserRights)newRights;
+        foreach (var fp in basicFpList.FpList)
+            fp.UserRole = (UserRights)newRights;
 
 
         RecordSet recordSet = new RecordSet();

@@ -129,6 +129,8 @@ namespace FingerScanner.Tests
                             new EmployeeRecord { FirstName = "Ann", LastName = "Lee" }, id.ToString(), records);
 
                     Assert.True(scanner.SaveUserListToReader(records));
+                    ws.Set(AppconfigKeys.RemoveUsersInBatchSigma5GClock, batch);
+                    Assert.Equal(1, command.RemoveTemplateFromReader(new StringVector()));
 
                     var again = (Scanner5G)NewScanner("5G", "7", scanner.currentReader.Port);
                     Assert.Equal(new uint[] { 1001, 1002 }, again.GetTemplateIdListFromReader().Select(t => t.TemplateId).OrderBy(t => t));

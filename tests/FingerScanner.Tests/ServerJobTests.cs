@@ -256,6 +256,9 @@ namespace FingerScanner.Tests
                 Enroll(scanner, Ada, fingers);
                 var found = scanner.GetTemplateIndexesById(Ada);
                 Assert.Equal(new[] { 1 }, found.Select(t => t.UserAccessLevel));
+                File.Delete(Paths.Export("7") + "100_2.pklite");
+                Assert.False(scanner.UpdateTemplateAccessLevel(found[0], found.Cast<Template>().ToList(), (int)UserRights.FullAdmin));
+                WriteFiles(Paths.Export("7"), Ada, fingers);
 
                 Assert.True(scanner.UpdateTemplateAccessLevel(found[0], found.Cast<Template>().ToList(), (int)UserRights.FullAdmin));
 

@@ -54,13 +54,14 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
             Terminal terminal = new Terminal();
             try
             {
-                // This only logs a proxy left from an earlier connection. That proxy is replaced
-                // below without being disposed here.
+                // This logs a proxy left from an earlier connection. That proxy and its terminal
+                // are disposed here before new ones replace them.
                 if ((this.scanner != null) && (this.scanner.DatabaseProxy5G != null) && (this.scanner.DatabaseProxy5G.IsValid()))
                 {
                     Writelog.Log.add_log(string.Format("database proxy={0}", this.scanner.DatabaseProxy5G.IsValid()));
 
                 }
+                Clear_Resources();
                 // With mock services on, no Connect call is made, but proxies are still created
                 // from the unconnected terminal and the reader is marked live.
                 if (!AppConfig.EnableMockServices)
@@ -93,6 +94,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 // Connection failures are logged and swallowed, not rethrown. Callers must check
                 // IsConnectionLive to learn the outcome.
                 Clear_Resources();
+                terminal.Dispose();
                 this.scanner.IsConnectionLive = false;
                 Writelog.Log.add_log(string.Format("Reader id {0} ({1}:{2})..Connection Error", this.scanner.ScannerIDString, this.scanner.IpAddress, this.scanner.Port));
                 
@@ -100,6 +102,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
             catch (Exception e)
             {
                 Clear_Resources();
+                terminal.Dispose();
                 this.scanner.IsConnectionLive = false;
 
                Writelog.Log.add_log_basic(string.Format("Reader id {0} ({1}:{2})...Connection Error", this.scanner.ScannerIDString, this.scanner.IpAddress, this.scanner.Port),e);
@@ -518,9 +521,9 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
 
             StatusSet status = null;
 
-            // A batch size of 0 removes all users in a single call. Any other size sends the users
-            // in groups of that size.
-            if (AppConfig.RemoveUsersSigmaBatch == 0)
+            // A batch size of 0, or an empty list, removes all users in a single call. Any other
+            // size sends the users in groups of that size.
+            if (AppConfig.RemoveUsersSigmaBatch == 0 || !userList.Any())
             {
                 status = scanner.DatabaseProxy5G.RemoveUsers(userList);
                 result = 1;
@@ -568,11 +571,12 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                     status = scanner.DatabaseProxy5G.RemoveUsers(partialUserList);
 
                     if (status.GetGlobalStatus() == StatusValue.Success)
+                    {
                         result = 1;
+                        usersRemoved = usersRemoved + batchCount;
+                    }
                     else
                         result = -1;
-
-                    usersRemoved = usersRemoved + batchCount;
                 }
 
                 Writelog.Log.add_log(string.Format("Total records {0} saved to device", usersRemoved));
