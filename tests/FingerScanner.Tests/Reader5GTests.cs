@@ -51,6 +51,7 @@ namespace FingerScanner.Tests
                 string terminalFile = Path.Combine(ws.TerminalDir, "127.0.0.1_11010.txt");
                 File.WriteAllText(terminalFile,
                     "[log]\nuser_id=9\naction=AdministrationMenuLogIn\ndate=" + Today("080000") + "\n" +
+                    "[log]\nuser_id=1003\naction=UpdateUsers\ndate=" + Today("080030") + "\n" +
                     "[log]\nuser_id=1001\naction=UpdateUsers\ndate=" + Today("080100") + "\n" +
                     "[log]\nuser_id=9\naction=AdministrationMenuLogOut\ndate=" + Today("080200") + "\n" +
                     "[log]\nuser_id=1002\naction=UserAuthentication\ndate=" + Today("080300") + "\nmatch_biometric_id=2\nmatching_score=87\npressed_key=1\n");
@@ -64,9 +65,9 @@ namespace FingerScanner.Tests
                 Assert.StartsWith(Paths.Outbox() + "7_syrovexlog_", logFile);
                 var lines = File.ReadAllLines(logFile);
                 Assert.Equal("TimeLog,Date,Time,ID,Index,Status,Data1,Data2,Data3,Port,Code,res2,res1,TA_Msg,JobCost", lines[0]);
-                Assert.Equal(5, lines.Length);
-                Assert.Equal(DateTime.Today.ToString("MM/dd/yyyy") + ",08:03:00", lines[4].Split(',')[1] + "," + lines[4].Split(',')[2]);
-                Assert.Equal("1,1002,2,1,87,0,0,0,100,250,0,F1,0", string.Join(",", lines[4].Split(',').Where((f, i) => i == 0 || i > 2)));
+                Assert.Equal(6, lines.Length);
+                Assert.Equal(DateTime.Today.ToString("MM/dd/yyyy") + ",08:03:00", lines[5].Split(',')[1] + "," + lines[5].Split(',')[2]);
+                Assert.Equal("1,1002,2,1,87,0,0,0,100,250,0,F1,0", string.Join(",", lines[5].Split(',').Where((f, i) => i == 0 || i > 2)));
                 Assert.DoesNotContain("[log]", File.ReadAllText(terminalFile));
                 Assert.True(File.Exists(Paths.Disabled("7") + "1001_1.pklite"));
                 Assert.True(File.Exists(Paths.Export("7") + "1002_1.pklite"));

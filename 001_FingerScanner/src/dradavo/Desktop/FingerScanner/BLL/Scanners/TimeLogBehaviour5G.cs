@@ -122,6 +122,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
             catch(Exception e)
             {
                 Log.add_log("Error: " + e.ToString());
+                throw;
             }
             finally
             {
@@ -179,7 +180,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                     if (fileTemplates.Count == 0)
                     {
                         Log.add_log(string.Format("Finger print templates indexes not found for {0}.", t.TemplateId));
-                        break;
+                        continue;
                     }
                     MoveTemplate mvdir = new MoveTemplate();
                     mvdir.ExportToDisabled(fileTemplates, currentReader.ScannerIDString, _scanner.GetBiodataFormat());
@@ -220,8 +221,8 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 (int)logEntry.GetAction() + 100, userid, 0);
             if (logsetting == 1)
                 newLogData = string.Format("{0},{1},{2}", newLogData, logEntry.GetPressedKey().GetString(), 0);
-            if (photosetting == 1 && logEntry.GetPicture().Count > 0)
-                newLogData = string.Format("{0},{1}", newLogData, ImageToString(HelperFunc.ByteVectorToByteArray(logEntry.GetPicture())));
+            if (photosetting == 1)
+                newLogData = string.Format("{0},{1}", newLogData, logEntry.GetPicture().Count > 0 ? ImageToString(HelperFunc.ByteVectorToByteArray(logEntry.GetPicture())) : "");
             logdata.AppendLine(newLogData);
         }
 
