@@ -11,8 +11,8 @@ public class PushPullWebservice
     }
 
     /// <summary>
-    /// Builds a fresh client on every call, so each caller keeps its own instance. The reader id travels as a "Key" address header in namespace "ns" on
-    /// every message.
+    /// Builds a fresh client on every call, so each caller keeps its own instance. The reader id
+    /// travels as a "Key" address header in namespace "ns" on every message.
     /// </summary>
     public static PushPullExtClient GetClient(string readerID)
     {

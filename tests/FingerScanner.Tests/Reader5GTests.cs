@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using dradavo.Desktop.FingerScanner;
@@ -108,6 +109,31 @@ namespace FingerScanner.Tests
                 Assert.StartsWith(Paths.Outbox() + "9_syrovexlog_", logFile);
                 Assert.EndsWith(".dat", logFile);
                 Assert.False(File.Exists(logFile));
+            }
+        }
+
+        [Fact]
+        public void ClearingAMockReaderKeepsTheFilesOfExcludedUsers()
+        {
+            using (var ws = new Workspace())
+            {
+                ws.Set(AppconfigKeys.EnableMockServices, "true");
+                ws.Set(AppconfigKeys.PPExclusionList, "7");
+                TemplateExclusion.List = null;
+                try
+                {
+                    var scanner = NewScanner("Mock", "9");
+                    foreach (var name in new[] { "7_1", "7_2", "71_1", "1001_1" })
+                        File.WriteAllText(Paths.Reader("9") + name + ".pklite", "x");
+
+                    scanner.RemoveReaderTemplate(new List<Template>(), new List<Template>(), true);
+
+                    Assert.Equal(new[] { "7_1.pklite", "7_2.pklite" }, Directory.GetFiles(Paths.Reader("9")).Select(Path.GetFileName).OrderBy(n => n));
+                }
+                finally
+                {
+                    TemplateExclusion.List = null;
+                }
             }
         }
 
