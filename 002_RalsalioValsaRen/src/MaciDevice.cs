@@ -82,13 +82,14 @@ namespace Ralsalio.ValsaRen
             // Terminal exceptions are mapped to the matching acquisition exceptions. The order
             // matters: the specific types must come before MaciException and Exception, or they
             // would be caught as a generic failure. Only the message is kept.
+            Terminal terminal = null;
             try
             {
                 // Create the result
                 VerifyResult verify_result = new VerifyResult();
 
                 // Create the bio manager
-                IBioManager bio_manager = this.CreateBioManager();
+                IBioManager bio_manager = this.CreateBioManager(out terminal);
 
                 // Create the record and fill it with the specified template
                 Record record = new Record();
@@ -134,6 +135,10 @@ namespace Ralsalio.ValsaRen
             {
                 throw new RalsalioAcquisition.UnknownException(e.Message);
             }
+            finally
+            {
+                terminal?.Dispose();
+            }
         }
         
         /// <summary>
@@ -142,13 +147,14 @@ namespace Ralsalio.ValsaRen
         /// </summary>
         public RalsalioAcquisition.EnrollmentResult Enroll()
         {
+            Terminal terminal = null;
             try
             {
                 // Create the result
                 EnrollmentResult enrollment_result = new EnrollmentResult();
 
                 // Create the bio manager
-                IBioManager bio_manager = this.CreateBioManager();
+                IBioManager bio_manager = this.CreateBioManager(out terminal);
 
                 // Register for events
                 bio_manager.SetImageCallback(new ImageEvent(OnImageEventHandler));
@@ -203,6 +209,10 @@ namespace Ralsalio.ValsaRen
             catch (Exception e)
             {
                 throw new RalsalioAcquisition.UnknownException(e.Message);
+            }
+            finally
+            {
+                terminal?.Dispose();
             }
         }
 
@@ -360,14 +370,16 @@ namespace Ralsalio.ValsaRen
                 throw new RalsalioAcquisition.InvalidParameterException("Invalid terminal ip address");
             }
             
-            // Set internal address
-            m_address = address;
-
             // Check the validity of the port
-            if (!UInt16.TryParse(port, out m_port))
+            UInt16 tcp_port;
+            if (!UInt16.TryParse(port, out tcp_port))
             {
                 throw new RalsalioAcquisition.InvalidParameterException("Invalid terminal tcp port");
             }
+
+            // Set internal address and port
+            m_address = address;
+            m_port = tcp_port;
         }
 
         /// <summary>
@@ -411,12 +423,13 @@ namespace Ralsalio.ValsaRen
         public void SetLiveQualityThreshold(Int32 i_QualityThreshold)
         {
             // Negative values fail the unsigned parse and values above 100 are rejected, so the
-            // accepted range is 0 to 100. On a failed parse the stored threshold has already been
-            // set to 0 before the exception.
-            if ((i_QualityThreshold > 100) || (!UInt32.TryParse(i_QualityThreshold.ToString(), out m_qualityTreshold)))
+            // accepted range is 0 to 100. A rejected value leaves the stored threshold unchanged.
+            UInt32 quality_treshold;
+            if ((i_QualityThreshold > 100) || (!UInt32.TryParse(i_QualityThreshold.ToString(), out quality_treshold)))
             {
                 throw new RalsalioAcquisition.InvalidParameterException();
             }
+            m_qualityTreshold = quality_treshold;
         }
 
         public void SetSecurityLevelCompatibility(Int32 i_SecurityLevelCompatibility)
@@ -488,15 +501,15 @@ namespace Ralsalio.ValsaRen
                 // Only uncompressed 8-bit images with square pixels are forwarded. Any other image
                 // is dropped silently. A single resolution is passed on because both axes are
                 // equal.
-                ImageEvent(vecbuffer, width, height, horizontal_resolution);
+                ImageEvent?.Invoke(vecbuffer, width, height, horizontal_resolution);
             }                 
           }
 
         public void OnFingerEventHandler(FingerEventStatus FingerPosition)
         {
-            // Raises the event directly, so it throws NullReferenceException if no handler is
-            // registered. The same applies to the other callbacks and Fire methods.
-            FingerEvent(Convert.ToInt16(Converter.ToRalsalioAcquisitionFingerEventStatus(FingerPosition)));
+            // An event with no registered handler is not raised. The same applies to the other
+            // callbacks and Fire methods.
+            FingerEvent?.Invoke(Convert.ToInt16(Converter.ToRalsalioAcquisitionFingerEventStatus(FingerPosition)));
         }
 
         public void OnQualityEventHandler(Int32 value)
@@ -504,35 +517,35 @@ namespace Ralsalio.ValsaRen
             // Quality is clamped to the byte range. Values above 255 are reported as 255, and
             // negative values are not reported at all.
             if (255 < value)
-                QualityEvent(255);
+                QualityEvent?.Invoke(255);
             else if (0 <= value)
-                QualityEvent((Byte)value);
+                QualityEvent?.Invoke((Byte)value);
         }
 
         public void OnEnrollEventHandler(Int32 finger_index, Int32 capture_index)
         {
             // Only the capture index is forwarded. The finger index is ignored because only one
             // finger is enrolled.
-            EnrollmentEvent(capture_index);
+            EnrollmentEvent?.Invoke(capture_index);
         }
 
         // For simulation
         public void FireFingerEvent(FingerEventStatus status) 
         {
-            FingerEvent (Convert.ToInt16 (Converter.ToRalsalioAcquisitionFingerEventStatus (status)));
+            FingerEvent?.Invoke (Convert.ToInt16 (Converter.ToRalsalioAcquisitionFingerEventStatus (status)));
         }
 
         public void FireEnrollmentEvent(Int32 finger_index, Int32 capture_index)
         {
-            EnrollmentEvent (capture_index);
+            EnrollmentEvent?.Invoke (capture_index);
         }
 
         public void FireQualityEvent(Int32 quality)
         {
             if (255 < quality)
-                QualityEvent (255);
+                QualityEvent?.Invoke (255);
             else if (0 <= quality)
-                QualityEvent ((Byte)quality);
+                QualityEvent?.Invoke ((Byte)quality);
         }
 
         public void FireImageEvent (Byte[] buffer, Int32 width, int horizontal_resolution, Int32 height, int vertical_resolution, ImageCompressionAlgorithm compression_algorithm, Int32 bits_per_pixel)
@@ -541,20 +554,20 @@ namespace Ralsalio.ValsaRen
    (compression_algorithm == ImageCompressionAlgorithm.NO_COMPRESSION) &&
    (bits_per_pixel == GRAYSCALE_DEPTH_IN_BITS_PER_PIXEL))
             {
-                ImageEvent(buffer, width, height, horizontal_resolution);
+                ImageEvent?.Invoke(buffer, width, height, horizontal_resolution);
             }
         }
 
-        private IBioManager CreateBioManager()
+        private IBioManager CreateBioManager(out Terminal terminal)
         {
             // An empty address means SetActiveDevice has not succeeded yet, so there is no
             // terminal to connect to.
             if (String.IsNullOrEmpty(m_address))
             {
-                throw new RalsalioAcquisition.InvalidParameterException("Invalid terminal connection string");
+                throw new Maci.MaciArgumentException("Invalid terminal connection string");
             }
 
-            ITerminal terminal = new Terminal();
+            terminal = new Terminal();
             TcpConnectionParameters connection_parameters = new TcpConnectionParameters(m_address, m_port);
             terminal.Connect(connection_parameters, m_application);
             IBioManager bio_manager = terminal.CreateBioManager();

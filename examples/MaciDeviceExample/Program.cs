@@ -33,7 +33,7 @@ namespace MaciDeviceExample
             // The host knows the device only through the toolkit interface.
             IEnrollmentDevice2 device = new MaciDevice();
 
-            // Register all four events: the device raises them without checking for handlers.
+            // Register all four events; an event with no handler is simply not raised.
             device.RegisterFingerEvent(status => Console.WriteLine("  finger event: {0}", (FingerEventStatus)status));
             device.RegisterImageEvent((image, width, height, resolution) =>
                 Console.WriteLine("  image event: {0}x{1} at {2} dpi, {3} bytes", width, height, resolution, image.Length));

@@ -188,5 +188,15 @@ namespace FingerScanner.Tests
             device.OnFingerEventHandler(Maci.FingerEventStatus.LatentPlaceRejected);
             Assert.Equal(new[] { "image 2x2 250dpi 4", "quality 255", "quality 255", "capture 2", "finger LatentPlaceRejected" }, events);
         }
+
+        [Fact]
+        public void EnrollWorksWithoutEventHandlers()
+        {
+            PlaceFinger(80, 176);
+            var bare = new MaciDevice();
+            bare.SetActiveDevice(Terminal);
+            bare.SetTemplateFormat(Acquisition.TemplateFormat.ISO19794_2);
+            Assert.Equal(Acquisition.ErrorCodes.OK, bare.Enroll().Status);
+        }
     }
 }
