@@ -423,13 +423,12 @@ namespace Ralsalio.ValsaRen
         public void SetLiveQualityThreshold(Int32 i_QualityThreshold)
         {
             // Negative values fail the unsigned parse and values above 100 are rejected, so the
-            // accepted range is 0 to 100. A rejected value leaves the stored threshold unchanged.
-            UInt32 quality_treshold;
-            if ((i_QualityThreshold > 100) || (!UInt32.TryParse(i_QualityThreshold.ToString(), out quality_treshold)))
+            // accepted range is 0 to 100. On a failed parse the stored threshold has already been
+            // set to 0 before the exception.
+            if ((i_QualityThreshold > 100) || (!UInt32.TryParse(i_QualityThreshold.ToString(), out m_qualityTreshold)))
             {
                 throw new RalsalioAcquisition.InvalidParameterException();
             }
-            m_qualityTreshold = quality_treshold;
         }
 
         public void SetSecurityLevelCompatibility(Int32 i_SecurityLevelCompatibility)
