@@ -66,9 +66,8 @@ using System.Text;
 
         public string GetFullVersion()
         {
-            // Returns only the mask field; the 60-character capacity does not add the other
-            // version fields.
-            System.String str = new StringBuilder(60).Append(mask).ToString();
+            // The mask followed by the major and minor version, 60 characters for the three fields.
+            System.String str = new StringBuilder(60).Append(mask).Append(majorVersion).Append(minorVersion).ToString();
             return str;
         }
 

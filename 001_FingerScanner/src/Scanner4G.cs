@@ -297,12 +297,13 @@ public class Scanner4G : Scanner
 
     public override void CloseConnection()
     {
-        command.CloseConnection(currentReader);
+        if (command != null)
+            command.CloseConnection(currentReader);
     }
 
     public override Dictionary<int, string> GetAccessLevels()
     {
-        return command.GetLevels();
+        return new Ralsalio4GCommand().GetLevels();
     }
 
     /// <summary>

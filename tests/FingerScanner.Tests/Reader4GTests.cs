@@ -147,6 +147,7 @@ namespace FingerScanner.Tests
             Assert.Contains(success, answer);
             string file = answer.Substring(answer.IndexOf(success) + success.Length);
             Assert.StartsWith(Paths.Outbox() + Id + "_syrovexlog_", file);
+            Assert.Matches(@"_syrovexlog_\d{14}\.dat$", file); // yyyyMMddHHmmss: unpadded parts could repeat a name
             return File.ReadAllLines(file);
         }
 
@@ -290,6 +291,36 @@ namespace FingerScanner.Tests
                 Assert.True(File.Exists(Paths.Disabled(Id) + "1001_0.tem"));
                 Assert.False(File.Exists(Paths.Export(Id) + "1001_0.tem"));
             }
+        }
+
+        [Fact]
+        public void ASerialReaderIsOpenedOnItsComPortAndDeviceIdAndAnswersItsTaModeAndAnUnlistedAdminLevel()
+        {
+            using (var ws = new Workspace())
+            {
+                Directory.CreateDirectory(ws.VSeriesDir);
+                File.WriteAllLines(Path.Combine(ws.VSeriesDir, "com_3_2.txt"), new[] { "ta_mode 2", TemplateLine(RawTemplate(1001, 0, 2)) });
+                var scanner = NewScanner();
+                scanner.currentReader.ConnectionMethod = "Serial";
+                scanner.currentReader.ComPort = "3";
+                scanner.currentReader.NetworkID = "2";
+
+                var found = Session(scanner, () => { Assert.True(scanner.currentReader.IsConnectionLive); return scanner.GetTemplateIndexesById(1001); });
+                var command = new Ralsalio4GCommand(scanner.currentReader);
+                command.OpenConnection();
+                int taMode = command.GetTnA();
+                command.CloseConnection(scanner.currentReader);
+
+                Assert.Equal(Tuple.Create(2, "2"), Tuple.Create(found.Single().UserAccessLevel, found.Single().UserAccessString));
+                Assert.Equal(2, taMode);
+            }
+        }
+
+        [Fact]
+        public void ClosingA4GReaderBeforeAnyOpenAsACycleWhoseServerStepFailedDoesNotThrow()
+        {
+            using (new Workspace())
+                NewScanner().CloseConnection(); // the main window's cycle closes in finally
         }
     }
 }

@@ -13,7 +13,7 @@ namespace dradavo.Desktop.FingerScanner.Dailup
     {
         public int dwSize; // must be set to the correct size
         /// <summary>
-        /// The buffer holds 21 characters, RAS_MaxEntryName plus 1 for the terminator.
+        /// The buffer holds 257 characters, RAS_MaxEntryName plus 1 for the terminator.
         /// </summary>
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = (int)RasFieldSizeConstants.RAS_MaxEntryName + 1)]
         public string szEntryName;
@@ -47,12 +47,12 @@ namespace dradavo.Desktop.FingerScanner.Dailup
         /// <summary>
         /// max size of an entry name (including terminating null)
         /// </summary>
-        RAS_MaxEntryName = 20,
+        RAS_MaxEntryName = 256,
 
         /// <summary>
         /// max length of a device name
         /// </summary>
-        RAS_MaxDeviceName = 32,
+        RAS_MaxDeviceName = 128,
 
         /// <summary>
         /// max length of a callback number

@@ -43,7 +43,11 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 stcCommunicationOptions.communicationType = Communication_Type_Enum.Ethernet;
 
             if (scanner.ConnectionMethod == "Serial")
+            {
                 stcCommunicationOptions.communicationType = Communication_Type_Enum.Serial;
+                stcCommunicationOptions.serialPort = Convert.ToInt32(scanner.ComPort);
+                stcCommunicationOptions.deviceID = Convert.ToInt32(scanner.NetworkID);
+            }
 
             int numOfDevices = 0;
 
@@ -69,18 +73,16 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 if (numOfDevices < 0)
                     throw new Exception(GetErrorMessage(numOfDevices));
 
-                // On the serial path the connection is only marked live once a baud rate is set
-                // and the status check passes. With a zero baud rate the port stays open but
-                // IsConnectionLive stays false.
+                // On the serial path the connection is marked live once the status check passes.
+                // The reader settings carry no baud rate, so with a zero baud rate the unit keeps
+                // its own.
                 if (stcCommunicationOptions.baudRate > 0)
-                {
                     BII_Set_Baud_Rate_MT(scanner.Terminal4GComms, stcCommunicationOptions.baudRate);
 
-                    if ((numOfDevices = BII_Status_MT(scanner.Terminal4GComms)) < 0)
-                        throw new Exception(GetErrorMessage(numOfDevices));
+                if ((numOfDevices = BII_Status_MT(scanner.Terminal4GComms)) < 0)
+                    throw new Exception(GetErrorMessage(numOfDevices));
 
-                    scanner.IsConnectionLive = true;
-                }
+                scanner.IsConnectionLive = true;
             }
         }
 
@@ -278,9 +280,10 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 newTemplate.FingerIndex = info.iIndex;
                 newTemplate.BioDataType = BioType.FingerPrintTemplate;
                 newTemplate.UserAccessLevel = adminLevel;
-                // GetLevels only defines levels 0 and 1. Any other admin level makes the
-                // dictionary lookup throw KeyNotFoundException.
-                newTemplate.UserAccessString = GetLevels()[adminLevel];
+                // GetLevels only defines levels 0 and 1. Any other admin level is shown as its
+                // number.
+                string levelName;
+                newTemplate.UserAccessString = GetLevels().TryGetValue(adminLevel, out levelName) ? levelName : adminLevel.ToString();
                 templates.Add(newTemplate);
             }
 
@@ -455,8 +458,8 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
         }
 
         /// <summary>
-        /// This returns the call's status code, not taMode. The mode values read from the device
-        /// are discarded.
+        /// Returns the time and attendance mode read from the device. The job costing mode is
+        /// discarded.
         /// </summary>
         public int GetTnA()
         {
@@ -468,7 +471,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
             if (ERR_CODE < 0)
                 throw new Exception(GetErrorMessage(ERR_CODE));
 
-            return ERR_CODE;
+            return taMode;
         }
 
         public int SetReaderTimeDate(DateTime dateTime)

@@ -37,9 +37,9 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
         }
         public string GetTransactionLog()
         {
-            // The date parts are not zero-padded. For example, 2024-1-5 3:07:09 becomes
-            // "2024153709", so different times can produce the same name.
-            string filepath = Paths.Outbox() + String.Format("{0}_syrovexlog_{1}{2}{3}{4}{5}{6}.dat", scanner.ScannerIDString, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
+            // The date parts are zero-padded to a fixed width (yyyyMMddHHmmss), so reads in
+            // different seconds cannot produce the same name.
+            string filepath = Paths.Outbox() + String.Format("{0}_syrovexlog_{1:D4}{2:D2}{3:D2}{4:D2}{5:D2}{6:D2}.dat", scanner.ScannerIDString, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
             StringBuilder logdata = new StringBuilder();
             StringBuilder logdataHeader = new StringBuilder();
             // ProcessTaLog replaces filepath with a status message. The real path is kept here for
@@ -50,10 +50,11 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 ProcessTaLogHeader(logdataHeader);
                 ProcessTaLog(logdata, ref filepath);
                 // When no entries were read, no file is written, and so the device log is never
-                // erased.
+                // erased. A failed write replaces the status text with a failure.
                 if (logdata.Length != 0)
                 {
-                    WriteTaLog(backuppath, logdataHeader, logdata);
+                    if (!WriteTaLog(backuppath, logdataHeader, logdata))
+                        filepath = string.Format("FAILED: Writing log {0}", backuppath);
                 }
             }
             catch (Exception err)
@@ -106,13 +107,14 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 logs = null;
             }
         }
-        private void WriteTaLog(string filepath, StringBuilder logHeader, StringBuilder logdata)
+        private bool WriteTaLog(string filepath, StringBuilder logHeader, StringBuilder logdata)
         {
             Log.add_log(string.Format("Generating log at path. {0}", filepath));
             string data = string.Format("{0}{1}", logHeader, logdata);
+            int ret = 0;
             try
             {
-                int ret = Extensions.WriteFile(filepath, data);
+                ret = Extensions.WriteFile(filepath, data);
                 if (ret == 1)
                 {
                     Log.add_log(string.Format("Log write success.", filepath));
@@ -134,6 +136,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
             {
                 Log.add_log(string.Format("Error writing log. {0}",err.ToString()));
             }
+            return ret == 1;
         }
         private void FormatData(BII_Transaction_Log_Ex singleLog, StringBuilder logdata)
         {
