@@ -64,6 +64,7 @@ namespace FingerScanner.Tests
                 string logFile = scanner.PerformGetTimeLog();
 
                 Assert.StartsWith(Paths.Outbox() + "7_syrovexlog_", logFile);
+                Assert.Matches(@"_syrovexlog_\d{14}\.dat$", logFile);
                 var lines = File.ReadAllLines(logFile);
                 Assert.Equal("TimeLog,Date,Time,ID,Index,Status,Data1,Data2,Data3,Port,Code,res2,res1,TA_Msg,JobCost", lines[0]);
                 Assert.Equal(6, lines.Length);
@@ -107,6 +108,7 @@ namespace FingerScanner.Tests
                 string logFile = scanner.PerformGetTimeLog();
 
                 Assert.StartsWith(Paths.Outbox() + "9_syrovexlog_", logFile);
+                Assert.Matches(@"_syrovexlog_\d{14}\.dat$", logFile);
                 Assert.EndsWith(".dat", logFile);
                 Assert.False(File.Exists(logFile));
             }

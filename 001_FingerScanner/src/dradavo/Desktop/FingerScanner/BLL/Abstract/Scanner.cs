@@ -30,9 +30,8 @@ namespace dradavo.Desktop.FingerScanner.BLL.Abstract
             //if its null and its in mock mode, then the find the path for file
             if (timeLogBehaviour == null && AppConfig.EnableMockServices)
             { 
-                // The date parts are not zero-padded, so different times can give the same name;
-                // for example 1 Nov and 11 Jan both give "111".
-                filePath = Paths.Outbox() + string.Format("{0}_syrovexlog_{1}{2}{3}{4}{5}{6}.dat", 
+                // The date parts are zero-padded (yyyyMMddHHmmss), as for the readers' own logs.
+                filePath = Paths.Outbox() + string.Format("{0}_syrovexlog_{1:D4}{2:D2}{3:D2}{4:D2}{5:D2}{6:D2}.dat", 
                     currentReader.ScannerIDString, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
                 return filePath;            
             }

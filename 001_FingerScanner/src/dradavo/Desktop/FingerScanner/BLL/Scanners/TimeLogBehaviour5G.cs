@@ -36,7 +36,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
             currentReader = scanner;
             Criteria c = new Criteria();
             c.SetDateFrom("2016-01-01");
-            string filepath = Paths.Outbox() + string.Format("{0}_syrovexlog_{1}{2}{3}{4}{5}{6}.dat", scanner.ScannerIDString, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
+            string filepath = Paths.Outbox() + string.Format("{0}_syrovexlog_{1:D4}{2:D2}{3:D2}{4:D2}{5:D2}{6:D2}.dat", scanner.ScannerIDString, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
             try
             {
                 StringBuilder logHeader = new StringBuilder();
@@ -94,7 +94,10 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                     }
                 }
                 else
+                {
+                    filepath = "FAILED: Getting log from reader";
                     Log.add_log(string.Format("Error saving device log. Return value : {0}", result));
+                }
             }
             catch (Exception e)
             {
