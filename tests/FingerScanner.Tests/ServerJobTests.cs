@@ -266,6 +266,8 @@ namespace FingerScanner.Tests
                 data.Readers.Clear();
                 Assert.Null(reader.GetReaderData());
                 Assert.Equal("Unit = 7\r\nConnecting 127.0.0.1", reader.GetDisplayTextConnecting());
+                Assert.StartsWith("Unit = 7 \r\nID = 7\r\n", reader.GetDisplayText());
+                Assert.False(new ReaderSyncFrequency().IsPushPullRun());
             }
         }
 

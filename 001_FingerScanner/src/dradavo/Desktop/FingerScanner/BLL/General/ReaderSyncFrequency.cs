@@ -25,7 +25,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.General
 
         public bool IsPushPullRun()
         {
-            long seconds = ConvertMinutesToSeconds(ReaderData.Unit.PushPullSyncFreqMinutes);
+            long seconds = ConvertMinutesToSeconds(ReaderData.Unit?.PushPullSyncFreqMinutes ?? 0);
             int totalSeconds = GetTotalSeconds();
 
             if (totalSeconds > seconds)

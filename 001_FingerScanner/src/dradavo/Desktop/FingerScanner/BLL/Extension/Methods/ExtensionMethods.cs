@@ -131,7 +131,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Extension.Methods
         {            
             string id = string.Empty;
 
-            if (string.IsNullOrEmpty(ReaderData.Unit.UnitID))                                
+            if (string.IsNullOrEmpty(ReaderData.Unit?.UnitID))                                
                 return scanner.ScannerIDString;
             else                            
                 return ReaderData.Unit.UnitID;
