@@ -4,7 +4,6 @@ using System.ServiceModel.Channels;
 
 public class PushPullWebservice
 {
-    static PushPullExtClient newClient = null;
 
     private PushPullWebservice()
     {        
