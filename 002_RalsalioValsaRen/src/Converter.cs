@@ -139,10 +139,9 @@ namespace Ralsalio.ValsaRen
         }
 
         /// <summary>
-        /// This shares its name with the method above but converts in the other direction; the
-        /// argument's type decides which one is called.
+        /// Converts in the toolkit-to-terminal direction.
         /// </summary>
-        public static Ralsalio.ValsaRen.Maci.FingerEventStatus ToRalsalioAcquisitionFingerEventStatus(
+        public static Ralsalio.ValsaRen.Maci.FingerEventStatus ToMaciFingerEventStatus(
             Ralsalio.RalsalioAcquisition.FingerEventStatus status)
         {
             return finger_event_status_converter.ReverseConvert(status);

@@ -504,19 +504,19 @@ namespace Ralsalio.ValsaRen
             }                 
           }
 
-        public void OnFingerEventHandler(FingerEventStatus FingerPosition)
+        public void OnFingerEventHandler(FingerEventStatus status)
         {
             // An event with no registered handler is not raised. The same applies to the other
             // callbacks and Fire methods.
-            FingerEvent?.Invoke(Convert.ToInt16(Converter.ToRalsalioAcquisitionFingerEventStatus(FingerPosition)));
+            FingerEvent?.Invoke(Convert.ToInt16(Converter.ToRalsalioAcquisitionFingerEventStatus(status)));
         }
 
         public void OnQualityEventHandler(Int32 value)
         {
             // Quality is clamped to the byte range. Values above 255 are reported as 255, and
             // negative values are not reported at all.
-            if (255 < value)
-                QualityEvent?.Invoke(255);
+            if (Byte.MaxValue < value)
+                QualityEvent?.Invoke(Byte.MaxValue);
             else if (0 <= value)
                 QualityEvent?.Invoke((Byte)value);
         }
@@ -541,8 +541,8 @@ namespace Ralsalio.ValsaRen
 
         public void FireQualityEvent(Int32 quality)
         {
-            if (255 < quality)
-                QualityEvent?.Invoke (255);
+            if (Byte.MaxValue < quality)
+                QualityEvent?.Invoke (Byte.MaxValue);
             else if (0 <= quality)
                 QualityEvent?.Invoke ((Byte)quality);
         }
