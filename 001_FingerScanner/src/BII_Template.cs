@@ -3,7 +3,7 @@ using System.Security;
 
 /// <summary>
 /// Fixed native template record. Every ByValArray must be assigned an array of exactly its
-/// SizeConst length before marshaling, for example name is 16 bytes and inphase is 0x157c bytes.
+/// SizeConst length before marshaling, for example name is 16 bytes and inphase is GlobalParams.PACKED_ARRAY_SIZE bytes.
 /// </summary>
 public struct BII_Template
 	{
@@ -24,9 +24,9 @@ public struct BII_Template
 	public byte[] corramb;
 	public byte reference_x;
 	public byte reference_y;
-	[MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
+	[MarshalAs(UnmanagedType.ByValArray, SizeConst = GlobalParams.NUM_CORE)]
 	public byte[] ihcore;
-	[MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
+	[MarshalAs(UnmanagedType.ByValArray, SizeConst = GlobalParams.NUM_CORE)]
 	public byte[] ivcore;
 	public byte temp_xoffset;
 	public byte temp_yoffset;
@@ -34,6 +34,6 @@ public struct BII_Template
 	/// <summary>
 	/// This large inline buffer makes up most of the struct's size.
 	/// </summary>
-	[MarshalAs(UnmanagedType.ByValArray, SizeConst = 0x157c)]
+	[MarshalAs(UnmanagedType.ByValArray, SizeConst = GlobalParams.PACKED_ARRAY_SIZE)]
 	public byte[] inphase;
 	}
