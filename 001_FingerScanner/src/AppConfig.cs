@@ -74,9 +74,7 @@ public  class AppConfig
     {
         get 
         {
-            string address = ConfigurationManager.AppSettings[AppconfigKeys.MobiusWebaddressURL];
-          
-            return address; 
+            return ConfigurationManager.AppSettings[AppconfigKeys.MobiusWebaddressURL];
         }
         set 
         { 
@@ -282,12 +280,9 @@ public  class AppConfig
     {
         get
         {
-            PushPullSyncSettings syncsetting = PushPullSyncSettings.PullNewTemplate;
             // Only the exact string "0" selects PullAllTemplate; any other value, including an
-            // empty one, selects PullNewTemplate. A missing key throws. The initial assignment is
-            // always overwritten.
-            syncsetting = (ConfigurationManager.AppSettings[AppconfigKeys.PushPullSyncType].ToString() == "0" ? PushPullSyncSettings.PullAllTemplate : PushPullSyncSettings.PullNewTemplate);
-            return syncsetting;
+            // empty one, selects PullNewTemplate. A missing key throws.
+            return (ConfigurationManager.AppSettings[AppconfigKeys.PushPullSyncType].ToString() == "0" ? PushPullSyncSettings.PullAllTemplate : PushPullSyncSettings.PullNewTemplate);
         }
 
         // Persists the enum through SaveInteger, so the stored number must match the "0" test in

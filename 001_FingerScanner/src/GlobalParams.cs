@@ -67,8 +67,7 @@ using System.Text;
         public string GetFullVersion()
         {
             // The mask followed by the major and minor version, 60 characters for the three fields.
-            System.String str = new StringBuilder(60).Append(mask).Append(majorVersion).Append(minorVersion).ToString();
-            return str;
+            return new StringBuilder(60).Append(mask).Append(majorVersion).Append(minorVersion).ToString();
         }
 
         public string GetKernelVersion()

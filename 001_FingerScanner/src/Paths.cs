@@ -141,8 +141,7 @@ public class Paths
 
     public static string GetAppPath()
     {
-        string applicationPath = AppConfig.InstallationPath;
-        return applicationPath;
+        return AppConfig.InstallationPath;
     }
 
 }
