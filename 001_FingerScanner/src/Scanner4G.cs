@@ -69,7 +69,7 @@ public class Scanner4G : Scanner
             // Excluded templates must be read out before ClearReader. An id whose read throws is
             // not restored.
             TemplateExclusion.GetList();
-            Log.add_log(string.Format("Retrieve excluded"));
+            Log.add_log("Retrieve excluded");
             foreach (uint id in TemplateExclusion.List)
             {
                 try
@@ -83,15 +83,15 @@ public class Scanner4G : Scanner
                 }
             }            
 
-            Log.add_log(string.Format("Clear All"));
+            Log.add_log("Clear All");
             command.ClearReader();
             // The caller's list is emptied to match the reader, and the restored excluded
             // templates are not added back to it.
             readerList.Clear();
-            Log.add_log(string.Format("Clear reader...OK"));
+            Log.add_log("Clear reader...OK");
 
             //Store back the exclusion list
-            Log.add_log(string.Format("Store exclusion list to reader"));
+            Log.add_log("Store exclusion list to reader");
             foreach (var template in excludeTempList)
                 command.PushTemplateToReader(template);                
         }
@@ -159,7 +159,7 @@ public class Scanner4G : Scanner
     {
         List<Template> mismatchedList = new List<Template>();
 
-        Log.add_log(string.Format("Store templates on the reader from export folder."));
+        Log.add_log("Store templates on the reader from export folder.");
         int templateCount = 0;
 
         //Open connection
@@ -169,7 +169,7 @@ public class Scanner4G : Scanner
         foreach(Template exporttemplate in data.ExportFolderList)
         {
             //Check if the template is already in the reader templates
-            bool existInReader = data.ReaderTemplateList.Exists(exportedFolderTemplate => exportedFolderTemplate.TemplateId == exporttemplate.TemplateId && exportedFolderTemplate.FingerIndex == exporttemplate.FingerIndex);
+            bool existInReader = data.ReaderTemplateList.Exists(readerTemplate => readerTemplate.TemplateId == exporttemplate.TemplateId && readerTemplate.FingerIndex == exporttemplate.FingerIndex);
             if (existInReader)
             {
                 continue;
@@ -228,12 +228,12 @@ public class Scanner4G : Scanner
         List<Template> mismatchedInReader = new List<Template>();
               
         //Compare reader list and mismatched list to find matching items then concat back to readerList
-        foreach (Template mmt in mismatchedList)
+        foreach (Template mismatchedTemplate in mismatchedList)
         {
             // Matched on template id only, so all fingers of that user are included.
-            List<Template> ww = readerTemplateList.FindAll(record => record.TemplateId == mmt.TemplateId);
-            if (ww.Count > 0)
-                mismatchedInReader.AddRange(ww);
+            List<Template> sameIdInReader = readerTemplateList.FindAll(record => record.TemplateId == mismatchedTemplate.TemplateId);
+            if (sameIdInReader.Count > 0)
+                mismatchedInReader.AddRange(sameIdInReader);
         }
 
         #region Remove mismatched templates
@@ -282,10 +282,10 @@ public class Scanner4G : Scanner
             {
                 string err = GetErrorMessage(call);
                 Log.add_log(String.Format("Storing template error: {0}", err));
-                MoveTemplate ms = new MoveTemplate();
+                MoveTemplate moveTemplate = new MoveTemplate();
                 // A single failure moves the export files of the whole mismatched list to the
                 // disabled folder, not only the one that failed.
-                ms.ExportToDisabled(mismatchedList, currentReader.ScannerIDString, GetBiodataFormat());
+                moveTemplate.ExportToDisabled(mismatchedList, currentReader.ScannerIDString, GetBiodataFormat());
             }
             //Success
             else Log.add_log(String.Format("Storing mismatched template {0}_{1} successfully.", mismatch.TemplateId, mismatch.FingerIndex));
@@ -324,7 +324,7 @@ public class Scanner4G : Scanner
         if (call != 1)
         {
             Log.add_log(string.Format("Template{0}_{1} retrieved from reader {2}...Error code {3}", selectedTemplate.TemplateId, selectedTemplate.FingerIndex, currentReader.ScannerIDString, call));
-            Log.add_log(string.Format("Error occured: Selected template cannot be retrieved from the reader."));
+            Log.add_log("Error occured: Selected template cannot be retrieved from the reader.");
             return false;
         }
         //Success
@@ -336,10 +336,10 @@ public class Scanner4G : Scanner
 
         //Backup Export folder
         MoveTemplate moveTemplate = new MoveTemplate();
-        moveTemplate.ExportToDisabled(new List<Template>() { (Template)selectedTemplate }, currentReader.ScannerIDString, GetBiodataFormat());
+        moveTemplate.ExportToDisabled(new List<Template>() { selectedTemplate }, currentReader.ScannerIDString, GetBiodataFormat());
 
         //Update the access level in the template
-        Log.add_log(string.Format("Updating user access level"));
+        Log.add_log("Updating user access level");
         template.admin_level = Convert.ToByte(newRights);
         byte[] templatetopush = command.ConvertToByte(template);
         //Failed conversion
