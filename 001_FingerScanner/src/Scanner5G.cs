@@ -129,16 +129,14 @@ public class Scanner5G : Scanner
             foreach (Template template in templateToRemoveList)
             {
                 templateIdList.Add(template.TemplateId.ToString());
-                Writelog.Log.add_log(string.Format("{0}", template.TemplateId.ToString()));
+                Writelog.Log.add_log(template.TemplateId.ToString());
             }
 
-            var isTemplateRemoved = -1;
-
-            isTemplateRemoved = command.RemoveTemplateFromReader(templateIdList);
+            var removeResult = command.RemoveTemplateFromReader(templateIdList);
 
             // The local list is pruned only when the reader reports a result of 1, so that
             // readerList stays in line with the device.
-            if (isTemplateRemoved == 1)
+            if (removeResult == 1)
             {
                 //Remove from the existing list
                 if (templateToRemoveList != null)
@@ -164,8 +162,7 @@ public class Scanner5G : Scanner
     public override int GetReaderTemplateCount()
     {
         // Unlike the other reader calls, this does not call OpenConnection first.
-        int totalTemplates = command.TotalUsers();
-        return totalTemplates;
+        return command.TotalUsers();
     }
 
     public override string GetBiodataFormat()
@@ -193,7 +190,7 @@ public class Scanner5G : Scanner
         foreach (var exporttemplate in serverList)
         {
             // Templates already on the reader are skipped, so they are not uploaded again.
-            if (data.ReaderTemplateList.Exists(exportedFolderTemplate => exportedFolderTemplate.TemplateId == exporttemplate.TemplateId))
+            if (data.ReaderTemplateList.Exists(readerTemplate => readerTemplate.TemplateId == exporttemplate.TemplateId))
                 continue;
 
             var exporttemplatefp = data.ExportFolderList.FindAll(eachTempalte => eachTempalte.TemplateId == exporttemplate.TemplateId);
@@ -206,15 +203,14 @@ public class Scanner5G : Scanner
                 foreach (var fp in exporttemplatefp)
                     Writelog.Log.add_log(string.Format("available template {0}_{1}.", fp.TemplateId, fp.FingerIndex));
 
-                var tomail = new MoveTemplate();
-                tomail.ExportToFailed(exporttemplatefp, currentReader.ScannerIDString, GetBiodataFormat());
+                var moveTemplate = new MoveTemplate();
+                moveTemplate.ExportToFailed(exporttemplatefp, currentReader.ScannerIDString, GetBiodataFormat());
                 continue;
             }
 
             EmployeeRecord enrolee = null;
             try
             {
-                enrolee = null;
                 // When server templates are supplied, the name is taken from them and no server
                 // call is made. If the ID is not among them, enrolee stays null and the employee
                 // is skipped.
@@ -235,7 +231,7 @@ public class Scanner5G : Scanner
                 throw new Exception("GetEmpRecordFromServer");
             }
 
-            var basicFpList = (BasicFPList)null;
+            BasicFPList basicFpList = null;
             if (enrolee == null)
             {
                 Writelog.Log.add_log(string.Format("Employee {0} record not found in wms.", exporttemplate.TemplateId));
@@ -243,7 +239,7 @@ public class Scanner5G : Scanner
             }
             else
             {
-                Writelog.Log.add_log(string.Format("{0}", exporttemplate.TemplateId), false);
+                Writelog.Log.add_log(exporttemplate.TemplateId.ToString(), false);
                 basicFpList = Getfp(exporttemplatefp);
                 if (basicFpList.FpList.Count == 0)
                 {
@@ -267,12 +263,12 @@ public class Scanner5G : Scanner
         // reader, including users that may have been saved in earlier batches.
         if (!success)
         {
-            foreach (var sf in templatelist)
+            foreach (var gatheredTemplate in templatelist)
             {
-                var sfg = FolderTemplate.GetFolderTemplateList(Paths.Export(currentReader.ScannerIDString), GetBiodataFormat(), GetBiodataType(), sf);
-                var tomail = new MoveTemplate();
-                tomail.ExportToDisabled(sfg, currentReader.ScannerIDString, GetBiodataFormat());
-                RemoveReaderTemplate(sfg, data.ReaderTemplateList, false);
+                var userFolderTemplates = FolderTemplate.GetFolderTemplateList(Paths.Export(currentReader.ScannerIDString), GetBiodataFormat(), GetBiodataType(), gatheredTemplate);
+                var moveTemplate = new MoveTemplate();
+                moveTemplate.ExportToDisabled(userFolderTemplates, currentReader.ScannerIDString, GetBiodataFormat());
+                RemoveReaderTemplate(userFolderTemplates, data.ReaderTemplateList, false);
             }
         }
         Writelog.Log.add_log(string.Format("{0} in export folder", data.ExportFolderList.Count));
@@ -443,9 +439,8 @@ public class Scanner5G : Scanner
                 if (!File.Exists(filePath))
                     filePath = string.Format("{0}\\{1}_{2}{3}", Paths.Failed(currentReader.ScannerIDString), tempIndex.TemplateId, tempIndex.FingerIndex, GetBiodataFormat());
 
-                BasicFP fp = new BasicFP();
                 byte[] bioData = filePath.ConvertFromTem();
-                fp = HelperFunc.DeserializeFromBinary<BasicFP>(bioData);
+                BasicFP fp = HelperFunc.DeserializeFromBinary<BasicFP>(bioData);
                 mybasicFpList.FpList.Add(fp);
             }
         }
@@ -485,8 +480,7 @@ public class Scanner5G : Scanner
         Writelog.Log.add_log(string.Format("Employee {0} {1} record retrieved.", enrollee.FirstName, enrollee.LastName));
         Writelog.Log.add_log(string.Format("Updating user {0}", selectedTemplate.TemplateId));
 
-        var basicFpList = (BasicFPList)null;
-        basicFpList = Getfp(templateIndexList);
+        var basicFpList = Getfp(templateIndexList);
         if (basicFpList.FpList.Count == 0)
         {
             Writelog.Log.add_log(string.Format("Error de-serialize template {0} ", selectedTemplate.TemplateId));
@@ -506,8 +500,8 @@ public class Scanner5G : Scanner
 
 
         // Once the rights are saved to the reader, the export files are moved to disabled.
-        var tomail = new MoveTemplate();
-        tomail.ExportToDisabled(templateIndexList, currentReader.ScannerIDString, GetBiodataFormat());
+        var moveTemplate = new MoveTemplate();
+        moveTemplate.ExportToDisabled(templateIndexList, currentReader.ScannerIDString, GetBiodataFormat());
 
         return true;
     }
@@ -565,7 +559,7 @@ public class Scanner5G : Scanner
         {
             // A reader entry matches only when both the ID and the bio data type are equal; copies
             // are returned so callers cannot change exportList items.
-            if (readerList.Exists(@record => @record.TemplateId == exportFolderTemplate.TemplateId && @record.BioDataType == templateType))
+            if (readerList.Exists(record => record.TemplateId == exportFolderTemplate.TemplateId && record.BioDataType == templateType))
                 continue;
 
             notInReaderList.Add(new Template
