@@ -189,17 +189,17 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
             if (nbrTemplates == 0)
                 return templates;
 
-            int numFirstTempRetrieved = AppConfig.AddUsers4GBatch;
+            int batchSize = AppConfig.AddUsers4GBatch;
             // This is a ceiling division. A batch size of zero never reaches here, because the
             // caller only calls this method when the batch size is non-zero.
-            int val = nbrTemplates / numFirstTempRetrieved;
-            int remainder = nbrTemplates % numFirstTempRetrieved;
+            int pageCount = nbrTemplates / batchSize;
+            int remainder = nbrTemplates % batchSize;
             if (remainder > 0)
-                val++;
+                pageCount++;
 
-            for (int idx = 1; idx <= val; idx++)
+            for (int idx = 1; idx <= pageCount; idx++)
             {
-                int startTempNo = (idx - 1) * numFirstTempRetrieved;
+                int startTempNo = (idx - 1) * batchSize;
                 // (idx-1)*batch+1 already gives 1 for the first page, so the zero case only
                 // repeats that result.
                 startTempNo = startTempNo == 0 ? 1 : startTempNo + 1;
@@ -207,8 +207,8 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 int currentNumOfTempRetrieved = 0;
                 int readIdx = 0;
 
-                BII_Template_Info_List_Ext[] templateInfoList = new BII_Template_Info_List_Ext[numFirstTempRetrieved];
-                int retrieved = BII_Get_Requested_Template_Information_MT(scanner.Terminal4GComms, startTempNo, numFirstTempRetrieved, templateInfoList, ref currentNumOfTempRetrieved);
+                BII_Template_Info_List_Ext[] templateInfoList = new BII_Template_Info_List_Ext[batchSize];
+                int retrieved = BII_Get_Requested_Template_Information_MT(scanner.Terminal4GComms, startTempNo, batchSize, templateInfoList, ref currentNumOfTempRetrieved);
                 if (retrieved < 0)
                     throw new Exception("Failed to get template list.");
 
@@ -219,7 +219,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                     if (readIdx == currentNumOfTempRetrieved)
                         break;
 
-                    uint templateid = (uint)info.iTemplateId;
+                    uint templateid = info.iTemplateId;
                     if (templateid.IsExclude())
                     {
                         // readIdx is still advanced for skipped entries, so it keeps counting
@@ -293,7 +293,6 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
         public byte[] RetrieveTemplateFromReader(uint id, int index)
         {
             BII_Template template = default(BII_Template);
-            byte[] templatebytes = null;
 
             int result = BII_Get_Template_MT(scanner.Terminal4GComms, id, index, ref template);
             // Here only a return value of exactly 1 counts as success, unlike the other calls,
@@ -301,9 +300,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
             if (result != 1)
                 throw new Exception("Error Occured: Template=" + id.ToString() + " index=" + index.ToString() + " cannot be retrieved from the device.");
 
-            templatebytes = template.GetBytes();
-            templatebytes = templatebytes.TrimTemplateSize();
-            return templatebytes;
+            return template.GetBytes().TrimTemplateSize();
         }
 
         /// <summary>
@@ -362,27 +359,27 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
         }
 
         /// <summary>
-        /// HasError is set to true when the native call returns without throwing. That means the
-        /// rethrow below only runs when the call itself threw. Device error codes are returned to
-        /// the caller, not thrown.
+        /// callReturned is set to true when the native call returns without throwing. That means
+        /// the rethrow below only runs when the call itself threw. Device error codes are returned
+        /// to the caller, not thrown.
         /// </summary>
         public int PushTemplateToReader(byte[] templateData)
         {
-            Exception Istok = null;
-            bool HasError = false;
+            Exception callException = null;
+            bool callReturned = false;
             int ERR_CODE = -2;
             try
             {
                 ERR_CODE = BII_Send_Index_Template_MT(scanner.Terminal4GComms, templateData, 0, 0);
-                HasError = true;
+                callReturned = true;
             }
             catch (Exception Ex)
             {
-                Istok = Ex;
+                callException = Ex;
             }
-            if (!HasError)
+            if (!callReturned)
             {
-                if (Istok != null) throw new Exception(Istok.ToString());
+                if (callException != null) throw new Exception(callException.ToString());
             }
             return ERR_CODE;
         }
@@ -412,31 +409,31 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
         /// </summary>
         public int SetDevicePassword(string pin)
         {
-            Exception Istok = null;
-            bool HasError = false;
+            Exception callException = null;
+            bool callReturned = false;
             int ERR_CODE = -2;
             StringBuilder s = new StringBuilder();
             try
             {
                 s.Append(pin);
                 ERR_CODE = BII_Set_Device_Password_MT(scanner.Terminal4GComms, s);
-                HasError = true;
+                callReturned = true;
             }
             catch (Exception Ex)
             {
-                Istok = Ex;
+                callException = Ex;
             }
-            if (!HasError)
+            if (!callReturned)
             {
-                if (Istok != null) throw new Exception("Error code: " + Convert.ToString(ERR_CODE) + "\r\n" + "Description:" + Istok.ToString());
+                if (callException != null) throw new Exception("Error code: " + Convert.ToString(ERR_CODE) + "\r\n" + "Description:" + callException.ToString());
             }
             return ERR_CODE;
         }
 
         public int SetTnA(int tna)
         {
-            Exception Istok = null;
-            bool HasError = false;
+            Exception callException = null;
+            bool callReturned = false;
             int ERR_CODE = -2;
 
             try
@@ -444,15 +441,15 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 // The first argument 1 and the last argument 0 are passed unchanged. Only the mode
                 // value comes from the caller.
                 ERR_CODE = BII_Set_Time_And_Attendance_Mode_MT(scanner.Terminal4GComms, 1, tna, 0);
-                HasError = true;
+                callReturned = true;
             }
             catch (Exception Ex)
             {
-                Istok = Ex;
+                callException = Ex;
             }
-            if (!HasError)
+            if (!callReturned)
             {
-                if (Istok != null) throw new Exception("Error code: " + Convert.ToString(ERR_CODE) + "\r\n" + "Description:" + Istok.ToString());
+                if (callException != null) throw new Exception("Error code: " + Convert.ToString(ERR_CODE) + "\r\n" + "Description:" + callException.ToString());
             }
             return ERR_CODE;
         }
@@ -476,8 +473,8 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
 
         public int SetReaderTimeDate(DateTime dateTime)
         {
-            Exception Istok = null;
-            bool HasError = false;
+            Exception callException = null;
+            bool callReturned = false;
             int ERR_CODE = -2;
 
             try
@@ -493,15 +490,15 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 dt.sec = (byte)dateTime.Second;
                 ERR_CODE = BII_Set_Date_TimeEx_MT(scanner.Terminal4GComms, ref dt, 0);
 
-                HasError = true;
+                callReturned = true;
             }
             catch (Exception Ex)
             {
-                Istok = Ex;
+                callException = Ex;
             }
-            if (!HasError)
+            if (!callReturned)
             {
-                if (Istok != null) throw new Exception("Error code: " + Convert.ToString(ERR_CODE) + "\r\n" + "Description:" + Istok.ToString());
+                if (callException != null) throw new Exception("Error code: " + Convert.ToString(ERR_CODE) + "\r\n" + "Description:" + callException.ToString());
             }
             return ERR_CODE;
         }

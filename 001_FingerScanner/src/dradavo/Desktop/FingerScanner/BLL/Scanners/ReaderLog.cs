@@ -184,14 +184,13 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                     if(singleLog.ta_msg.Length > 4)
                         jobcostString = singleLog.ta_msg.Substring(0, 5);
                 }
-                log = String.Format("{0},{1},{2}", log, singleLog.ta_msg, jobcostString.ToString());
+                log = String.Format("{0},{1},{2}", log, singleLog.ta_msg, jobcostString);
             }
             logdata.AppendLine(log);
         }
         private void ProcessTaLogHeader(StringBuilder logdata)
         {
-            string log = string.Empty;
-            log = "TimeLog,Date,Time,ID,Index,Status,Data1,Data2,Data3,Port,Code,res2,res1";
+            string log = "TimeLog,Date,Time,ID,Index,Status,Data1,Data2,Data3,Port,Code,res2,res1";
             // The extra columns match the two fields that FormatData adds in T&A mode.
             if (TnAmode == 1)
                 log += ",TA_Msg,JobCost";
