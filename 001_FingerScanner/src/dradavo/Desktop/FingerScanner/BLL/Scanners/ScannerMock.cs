@@ -26,7 +26,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
         /// Each read of this property builds a new Scanner5G bound to the same currentReader, so no
         /// state is kept between calls.
         /// </summary>
-        private Scanner5G Get
+        private Scanner5G Scanner5GForReader
         {
             get
             {
@@ -110,10 +110,10 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 // copied stay in New.
                 System.IO.File.Copy(source, destination, true);
 
-                string cc = null;
-                cc = template.TemplateId.ToString() + "," + cc;
-                Writelog.Log.add_log(string.Format("Id:{0} Index: {1} {2}", template.TemplateId, cc, "OK"));
-                cc = "";
+                string indexString = null;
+                indexString = template.TemplateId.ToString() + "," + indexString;
+                Writelog.Log.add_log(string.Format("Id:{0} Index: {1} {2}", template.TemplateId, indexString, "OK"));
+                indexString = "";
             }
 
             return count;
@@ -145,9 +145,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
 
             // The templateType argument is not used here. The comparison always runs with the
             // MaSigmaFPTemplate format.
-            List<Template> item2Return = Get.CompareList(exportTemplate, readerTemplate, BioType.MaSigmaFPTemplate);
-
-            return item2Return;
+            return Scanner5GForReader.CompareList(exportTemplate, readerTemplate, BioType.MaSigmaFPTemplate);
         }
 
         /// <summary>
@@ -198,12 +196,10 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
         {
             // The list is built from the Reader folder with the .pklite extension, so only files
             // in that format are seen.
-            List<Template> list = FolderTemplate.GetFolderTemplateList(
+            return FolderTemplate.GetFolderTemplateList(
                     Paths.Reader(currentReader.ScannerIDString),
                     GetBiodataFormat(),
                     BioType.MaSigmaFPTemplate);
-
-            return list;
         }
 
         /// <summary>
@@ -223,14 +219,14 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
             if (clearAllReaderTemp)
             {
                 //Store fingerprint exclusion list
-                RecordSet deleteList = new RecordSet();
+                RecordSet excludedList = new RecordSet();
 
                 // Excluded users' files are left in the Reader folder, so clearing everything keeps
                 // them as the 5G clear stores them back.
                 TemplateExclusion.GetList();
                 Writelog.Log.add_log("Retrieve excluded");
                 foreach (var item in TemplateExclusion.List)
-                    deleteList.Add(new Record(item.ToString()));
+                    excludedList.Add(new Record(item.ToString()));
 
 
                 //Clear all users 
@@ -245,14 +241,14 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
 
                 Writelog.Log.add_log("Clear reader...OK");
 
-                if (deleteList.Count() != 0)
+                if (excludedList.Count() != 0)
                 {
                     Writelog.Log.add_log("Store exclusion list to reader");
                 }
             }
             else
             {
-                List<string> tmpl = new List<string>();
+                List<string> fileNames = new List<string>();
 
                 Writelog.Log.add_log(string.Format("Remove {0} templates", templateToRemoveList.Count));
 
@@ -265,18 +261,16 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                     string filename = Paths.Reader(currentReader.ScannerIDString)
                                       + string.Format("{0}_{1}{2}", item.TemplateId, item.FingerIndex, GetBiodataFormat());
 
-                    tmpl.Add(filename);
+                    fileNames.Add(filename);
                     Writelog.Log.add_log(string.Format("{0}", item.TemplateId.ToString()));
                 }
 
 
-                int count = -1;
-
                 // Returns 1 when every batch succeeded and -1 on failure. readerList is changed
                 // only when the result is 1.
-                count = RemReadTem(tmpl);
+                int result = RemReadTem(fileNames);
 
-                if (count == 1)
+                if (result == 1)
                 {
                     // Clear reader list
                     if (templateToRemoveList != null)
@@ -305,7 +299,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
 
 
             List<string> _userList = new List<string>();
-            int limit = 0;
+            int removedCount = 0;
             int counter = 0;
 
             NewStatusSet status = null;
@@ -313,8 +307,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
             //Remove all from reader
             if (AppConfig.RemoveUsersSigmaBatch == 0)
             {
-                NewStatusSet _status = new NewStatusSet();
-                status = _status;
+                status = new NewStatusSet();
                 ClearReader(0, userList);
                 outcome = 1;
             }
@@ -339,9 +332,9 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                         {
                             outcome = 1;
                             _userList.Clear();
-                            limit += counter;
+                            removedCount += counter;
                             counter = 0;
-                            Writelog.Log.add_log(string.Format("{0} removed", limit));
+                            Writelog.Log.add_log(string.Format("{0} removed", removedCount));
                         }
                         else
                         {
@@ -367,10 +360,10 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                         outcome = 1;
                     else
                         outcome = -1;
-                    limit += counter;
+                    removedCount += counter;
                 }
 
-                Writelog.Log.add_log(string.Format("Total records {0} saved to device", limit));
+                Writelog.Log.add_log(string.Format("Total records {0} saved to device", removedCount));
             }
 
             // status is set on every path that reaches this line: in the no-batch branch, in any
@@ -425,7 +418,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                     else
                     {
                         int counter = 0;
-                        int limit = 0;
+                        int savedCount = 0;
 
                         List<string> _collection = new List<string>();
                         foreach (var item in collection)
@@ -445,8 +438,8 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                                     success = true;
                                     _collection.Clear();
 
-                                    limit += counter;
-                                    Writelog.Log.add_log(string.Format("{0} saved", limit));
+                                    savedCount += counter;
+                                    Writelog.Log.add_log(string.Format("{0} saved", savedCount));
                                     counter = 0;
 
 
@@ -471,9 +464,9 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                                 success = false;
 
 
-                            limit += counter;
+                            savedCount += counter;
 
-                            Writelog.Log.add_log(string.Format("Total records {0} saved to device", limit));
+                            Writelog.Log.add_log(string.Format("Total records {0} saved to device", savedCount));
                         }
                     }
                 }
@@ -537,7 +530,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
         /// <param name="data">the list of templates to store to reader</param>
         public override void StoreExportTemplateToReader(StoreTemplateLists data)
         {
-            Get.StoreExportTemplateToReader(data);
+            Scanner5GForReader.StoreExportTemplateToReader(data);
         }
 
         /// <summary>
@@ -600,7 +593,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
         /// <param name="serverTemplate">The container for the template retrieved from the server</param>
         public override void UpdateReaderList(List<Template> readerList, Template serverTemplate)
         {
-            Get.UpdateReaderList(readerList, serverTemplate);
+            Scanner5GForReader.UpdateReaderList(readerList, serverTemplate);
         }
 
         /// <summary>
@@ -626,7 +619,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
         /// </summary>
         public override bool UpdateTemplateAccessLevel(UserTemplate selectedTemplate, List<Template> userTemplateList, int newRole)
         {
-            if (!Get.UpdateTemplateAccessLevel(selectedTemplate, userTemplateList, newRole))
+            if (!Scanner5GForReader.UpdateTemplateAccessLevel(selectedTemplate, userTemplateList, newRole))
                 return false;
             string folder = Paths.Reader(currentReader.ScannerIDString);
             foreach (var item in FolderTemplate.GetFolderTemplateList(folder, GetBiodataFormat(), GetBiodataType(), selectedTemplate))
