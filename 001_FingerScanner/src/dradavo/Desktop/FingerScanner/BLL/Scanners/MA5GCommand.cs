@@ -265,9 +265,9 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                     RecordSetIterator it = rc.Iterator();
                     while (it.HasNext())
                     {
-                        Record curR2 = it.Next();
+                        Record record = it.Next();
 
-                        uint userId = Convert.ToUInt32(curR2.GetRecordId());
+                        uint userId = Convert.ToUInt32(record.GetRecordId());
                         // Excluded IDs return null here even when the user exists.
                         // FindUserExcluded skips this filter.
                         if (userId.IsExclude())
@@ -276,8 +276,8 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
 
                         // Compares the raw string ID, so "007" does not match a record whose ID is
                         // "7".
-                        if (userid.Equals(curR2.GetRecordId()))
-                            return curR2;
+                        if (userid.Equals(record.GetRecordId()))
+                            return record;
                     }
                 }
                 else
@@ -329,8 +329,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                     RecordSetIterator it = rc.Iterator();
                     while (it.HasNext())
                     {
-                        Record curR2 = it.Next();
-                        return curR2;
+                        return it.Next();
                     }
                 }
                 else
@@ -385,16 +384,16 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 }
 
                 //store the name and save to device
-                byte[] firstNa = Encoding.UTF8.GetBytes(firstName);
-                byte[] lastNa = Encoding.UTF8.GetBytes(lastName);
+                byte[] firstNameBytes = Encoding.UTF8.GetBytes(firstName);
+                byte[] lastNameBytes = Encoding.UTF8.GetBytes(lastName);
                 // The role is taken from the first template only. ConvertUserRights later reads
                 // back only the last byte of this array.
-                byte[] userRle = General.HelperFunc.MakeByteArrayFromInt((int)fpList.FpList[0].UserRole);
+                byte[] userRoleBytes = General.HelperFunc.MakeByteArrayFromInt((int)fpList.FpList[0].UserRole);
 
 
-                workUser.SetUserDataField("first_name", firstNa);
-                workUser.SetUserDataField("name", lastNa);
-                workUser.SetUserDataField("user_role", userRle);
+                workUser.SetUserDataField("first_name", firstNameBytes);
+                workUser.SetUserDataField("name", lastNameBytes);
+                workUser.SetUserDataField("user_role", userRoleBytes);
 
                 // These access-rule flags are applied to every user as written. They are stored in
                 // the user_rule field below.
@@ -420,9 +419,9 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
 
                 // The cast is needed because SetUserDataField for user_rule is called on the
                 // concrete Record type.
-                Record r3 = (Record)workUser;
-                r3.SetUserDataField("user_rule", userRights.Serialize());
-                userList.Add(r3);
+                Record record = (Record)workUser;
+                record.SetUserDataField("user_rule", userRights.Serialize());
+                userList.Add(record);
             }
             catch (Exception er)
             {
@@ -686,7 +685,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                                 {
                                     bFP.UserRole = UserRights.NoAdminRights;
                                 }
-                                int ix1 = (int)bdta.GetIdentifier();
+                                int fingerIndex = (int)bdta.GetIdentifier();
                                 bFP.FingerIndex = bdta.GetIdentifier();
                                 bFP.TemplateBuffer = bdta.GetData().ToArray<byte>();
                                 bFP.TemplateFormat = (int)bdta.GetFormat();
@@ -695,11 +694,11 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                                 if (bytearray != null)
                                 {
 
-                                    string fname = string.Format("{0}{1}_{2}{3}", path, user.GetRecordId(), ix1, filetype);
+                                    string fname = string.Format("{0}{1}_{2}{3}", path, user.GetRecordId(), fingerIndex, filetype);
                                     Extension.Methods.Extensions.SaveTemplateToDisk(bytearray, fname);
                                     // Indexes are prepended, so for templates 1 then 2 the log
                                     // shows "2,1,".
-                                    indexString = ix1.ToString() + ","+ indexString;
+                                    indexString = fingerIndex.ToString() + ","+ indexString;
 
                                 }
                                 else
@@ -768,9 +767,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 // Pulls every registry key just to read one. A missing or non-numeric key ends in
                 // the catch and returns -1.
                 StatusSet ps = this.scanner.ConfigProxy5G.RetrieveAllRegistryKeys(pParameterSet);
-                int i = Convert.ToInt32(pParameterSet.GetParameter(config));
-
-                return i;
+                return Convert.ToInt32(pParameterSet.GetParameter(config));
             }
             catch (Exception er)
             {
