@@ -176,9 +176,9 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
                 foreach (string mu in modifiedUsers)
                 {
                     //Convert string id
-                    uint _mu = Convert.ToUInt32(mu);                  
+                    uint templateId = Convert.ToUInt32(mu);                  
                     //Get Indexes of template.
-                    PPService.Template t = new PPService.Template { TemplateId = _mu };
+                    PPService.Template t = new PPService.Template { TemplateId = templateId };
                     List<PPService.Template> fileTemplates = PushPull.TemplateLogic.FolderTemplate.GetFolderTemplateList(Paths.Export(currentReader.ScannerIDString), _scanner.GetBiodataFormat(), _scanner.GetBiodataType(), t);
                     if (fileTemplates.Count == 0)
                     {
@@ -209,19 +209,19 @@ namespace dradavo.Desktop.FingerScanner.BLL.Scanners
         {
             string newLogData = string.Empty;
             int verifyType = 0;
-            string userid = "0";
-            string template_index = "0";
-            bool filterSuccessLog = logEntry.GetActionStatus() == OperationLogStatus.Success;
-            if (filterSuccessLog && logEntry.GetAction() == LogAction.UserAuthentication)
+            string res2 = "0";
+            string userId = "0";
+            bool isSuccess = logEntry.GetActionStatus() == OperationLogStatus.Success;
+            if (isSuccess && logEntry.GetAction() == LogAction.UserAuthentication)
                 verifyType = 1;
             if (!string.IsNullOrEmpty(logEntry.GetUserId()))
             {
-                userid = "250";
-                template_index = logEntry.GetUserId();
+                res2 = "250";
+                userId = logEntry.GetUserId();
             }
             newLogData = string.Format("{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12}", verifyType, GetDate(logEntry.GetDate()), GetTime(logEntry.GetDate()),
-                template_index, logEntry.GetMatchBiometricId(), (int)logEntry.GetActionStatus(), logEntry.GetMatchingScore(), 0, 0, 0,
-                (int)logEntry.GetAction() + 100, userid, 0);
+                userId, logEntry.GetMatchBiometricId(), (int)logEntry.GetActionStatus(), logEntry.GetMatchingScore(), 0, 0, 0,
+                (int)logEntry.GetAction() + 100, res2, 0);
             if (logsetting == 1)
                 newLogData = string.Format("{0},{1},{2}", newLogData, logEntry.GetPressedKey().GetString(), 0);
             if (photosetting == 1)
