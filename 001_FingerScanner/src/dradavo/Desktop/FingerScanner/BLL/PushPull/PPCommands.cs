@@ -28,14 +28,14 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
         /// here without touching the channel. Returns the server's status record for the pushed
         /// template.
         /// </summary>
-        public PushTemplateStatusRecord PushNewTemplateToDB(uint TemplateIid, int FingerIndex,  BioType biotype,int scannerId,string fileLocation)
+        public PushTemplateStatusRecord PushNewTemplateToDB(uint templateId, int FingerIndex,  BioType biotype,int scannerId,string fileLocation)
         {
             byte[] file = null;
             file=Extensions.ConvertFromTem(fileLocation);
                 
             // Only id, finger index and biometric type are set on the template; the raw data
             // travels separately as the byte array.
-            Template ttm = new Template { TemplateId = TemplateIid, FingerIndex = FingerIndex, BioDataType = biotype };
+            Template template = new Template { TemplateId = templateId, FingerIndex = FingerIndex, BioDataType = biotype };
 
             Exception exception = null;
             bool success = false;
@@ -46,7 +46,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
                 // The same GetClient(ReaderID) call is repeated for Abort and Close below, so
                 // those must reach the client this call used or the abort and close act on a
                 // different channel.
-                statusRecord = PushPullWebservice.GetClient(ReaderID).PushTemplateToDatabase(ttm, file, scannerId); //Push ALL to Database
+                statusRecord = PushPullWebservice.GetClient(ReaderID).PushTemplateToDatabase(template, file, scannerId); //Push ALL to Database
                 success = true;
             }
             catch (Exception x)
@@ -167,11 +167,11 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
         {
             Exception exception = null;
             bool success = false;
-            List<Template> listDirs = new List<Template>();
+            List<Template> templates = new List<Template>();
 
             try
             {
-                listDirs = PushPullWebservice.GetClient(ReaderID).GetDirTemplates(dirList, scannerId, bioType);
+                templates = PushPullWebservice.GetClient(ReaderID).GetDirTemplates(dirList, scannerId, bioType);
                 success = true;
             }
             catch (Exception x)
@@ -186,7 +186,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
                     throw new Exception(exception.ToString());
             }
             PushPullWebservice.GetClient(ReaderID).Close();
-            return listDirs;
+            return templates;
         }
 
         //Update the reader template counter for this finger scanner.  This will identify the count on the server with the actual scanner amount, 
@@ -195,10 +195,10 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
         {
             Exception exception = null;
             bool success = false;
-            bool driUpdated = false;
+            bool updated = false;
             try
             {
-                driUpdated = PushPullWebservice.GetClient(ReaderID).UpdateReaderTemplateTotal(scannerId, templateTotal);
+                updated = PushPullWebservice.GetClient(ReaderID).UpdateReaderTemplateTotal(scannerId, templateTotal);
                 success = true;
             }
             catch (Exception x)
@@ -214,7 +214,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
             }
             PushPullWebservice.GetClient(ReaderID).Close();
 
-            return driUpdated;
+            return updated;
         }
 
         /// <summary>
@@ -253,11 +253,11 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
             Exception exception = null;
             bool success = false;
             // Starts as null, so the caller must handle a null list as well as an empty one.
-            List<Template> templateIds = null;
+            List<Template> templates = null;
 
             try
             {
-                templateIds = PushPullWebservice.GetClient(ReaderID).GetAllTemplatesWithBiotype(scannerId, setting, ref isClearExisting, bioType);
+                templates = PushPullWebservice.GetClient(ReaderID).GetAllTemplatesWithBiotype(scannerId, setting, ref isClearExisting, bioType);
                 success = true;
             }
             catch (Exception x)
@@ -273,7 +273,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
             }
             PushPullWebservice.GetClient(ReaderID).Close();
 
-            return templateIds;
+            return templates;
         }
         /// <summary>
         /// Returns only the IDs, with the same ref isClearExisting contract as
@@ -402,11 +402,11 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
         {
             Exception exception = null;
             bool success = false;
-            List<Template> templateIds = null;
+            List<Template> templates = null;
 
             try
             {
-                templateIds = PushPullWebservice.GetClient(ReaderID).GetTemplatesToRemoveFromReaderWithBiotype(readerId, bioType);
+                templates = PushPullWebservice.GetClient(ReaderID).GetTemplatesToRemoveFromReaderWithBiotype(readerId, bioType);
                 success = true;
             }
             catch (Exception x)
@@ -422,7 +422,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
             }
             PushPullWebservice.GetClient(ReaderID).Close();
             
-            return templateIds;
+            return templates;
         }
 
         public ReaderUnit GetReaderUnitFromServer(int scannerId)
@@ -609,8 +609,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
 
             if (isSyncDatetimeLocal)
             {
-                utcTimestamp = DateTime.Now;
-                return utcTimestamp;
+                return DateTime.Now;
             }
             else
             {
