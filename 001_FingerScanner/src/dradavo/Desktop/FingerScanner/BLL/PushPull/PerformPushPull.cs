@@ -263,8 +263,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
             Writelog.Log.add_log(string.Format("{0} user(s) on the reader", readerList.Count));
             List<Template> folderTemplateList = FolderTemplate.GetFolderTemplateList(Paths.Export(scannerActions.currentReader.ScannerIDString), scannerActions.GetBiodataFormat(), BioDataType);
             Writelog.Log.add_log(string.Format("{0} templates in export folder", folderTemplateList.Count));
-            List<Template> archiveTemplate = scannerActions.CompareList(folderTemplateList, readerList, BioDataType);
-            return archiveTemplate;
+            return scannerActions.CompareList(folderTemplateList, readerList, BioDataType);
         }
 
         void CheckTemplatesExist()
@@ -353,7 +352,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
         {
             List<Template> templatesFromServer = null;
             bool clearAllExisting = false;
-            int fingerIndex = 0;
+            int downloadedCount = 0;
 
             try
             {
@@ -403,36 +402,36 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull
                             string filePath = string.Format(Paths.Export(scannerActions.currentReader.ScannerIDString) + "{0}_{1}{2}", item.TemplateId, item.FingerIndex, scannerActions.GetBiodataFormat());
 
                             Extension.Methods.Extensions.SaveTemplateToDisk(templateByte, item.TemplateId, item.FingerIndex, filePath);
-                            fingerIndex++;
+                            downloadedCount++;
 
                             scannerActions.UpdateReaderList(readerList, item);                            
-                            Extension.Methods.Extensions.UpdateUI(fingerIndex, false);
+                            Extension.Methods.Extensions.UpdateUI(downloadedCount, false);
                         }
                     }
                     catch (Exception ex)
                     {
                         // On failure, the date of the last template handled is recorded before
                         // rethrowing, so a partial download is not fetched again.
-                        if (fingerIndex > 0)
-                            ppcommands.UpdateLastSyncDate(ReaderID, templatesFromServer[fingerIndex - 1]);
+                        if (downloadedCount > 0)
+                            ppcommands.UpdateLastSyncDate(ReaderID, templatesFromServer[downloadedCount - 1]);
                         throw new Exception("Error occured:" + ex.ToString());
                     }                  
                     
-                    Extension.Methods.Extensions.UpdateUI(fingerIndex, true);
-                    Writelog.Log.add_log(string.Format("{0} templates downloaded from server complete", fingerIndex));
-                    if (templatesFromServer.Count > 0 && fingerIndex == templatesFromServer.Count)
+                    Extension.Methods.Extensions.UpdateUI(downloadedCount, true);
+                    Writelog.Log.add_log(string.Format("{0} templates downloaded from server complete", downloadedCount));
+                    if (templatesFromServer.Count > 0 && downloadedCount == templatesFromServer.Count)
                     {
                         ppcommands.UpdateLastSyncDate(ReaderID, templatesFromServer[templatesFromServer.Count - 1]);
                         IsReaderTemplateNeedUpdateWms = true;
                     }
-                    else if(templatesFromServer.Count > 0 && fingerIndex < templatesFromServer.Count)
+                    else if(templatesFromServer.Count > 0 && downloadedCount < templatesFromServer.Count)
                     {
-                        ppcommands.UpdateLastSyncDate(ReaderID, templatesFromServer[fingerIndex - 1]);
+                        ppcommands.UpdateLastSyncDate(ReaderID, templatesFromServer[downloadedCount - 1]);
                         IsReaderTemplateNeedUpdateWms = true;
                     }
                 }                   
                 else
-                    Writelog.Log.add_log(string.Format("No templates to download"));
+                    Writelog.Log.add_log("No templates to download");
             }
             catch (Exception ex)
             {
