@@ -102,8 +102,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull.PushPullMain
             Writelog.Log.add_log("add to server template queue count=" + contactBioDatas.Count.ToString());
             //reset list
             shortListIds.Clear();
-            count = 0;
-            return count;
+            return 0;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic
     public class SyncStatus
     {
 
-        static string AppPath = null;
+        static string StatusFilePath = null;
         public static SyncStageModel Stage { get; set; } = null;
 
         /// <summary>
@@ -41,13 +41,13 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic
         {
             if (Stage != null)
             {
-                StringBuilder db = new StringBuilder();
+                StringBuilder dirs = new StringBuilder();
                 foreach (var item in list)
                 {
-                    db.Append(item.ToString() + ",");
+                    dirs.Append(item.ToString() + ",");
                 }
 
-                Writelog.Log.add_log(string.Format("dirs for reader id {0} [{1}]", Stage.ReaderID, db.ToString()));
+                Writelog.Log.add_log(string.Format("dirs for reader id {0} [{1}]", Stage.ReaderID, dirs.ToString()));
 
                 Stage.DirIds = list;
                 Write();
@@ -56,7 +56,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic
 
         public static void Write()
         {
-            File.WriteAllText(AppPath, JsonConvert.SerializeObject(Stage));
+            File.WriteAllText(StatusFilePath, JsonConvert.SerializeObject(Stage));
         }
 
         /// <summary>
@@ -67,11 +67,11 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic
         public static void Read(string readerID)
         {
             Stage = null;
-            AppPath = (Paths.Disabled(readerID) + string.Format("status.txt"));
+            StatusFilePath = (Paths.Disabled(readerID) + "status.txt");
 
-            if (File.Exists(AppPath))
+            if (File.Exists(StatusFilePath))
             {
-                Stage = JsonConvert.DeserializeObject<SyncStageModel>(File.ReadAllText(AppPath));
+                Stage = JsonConvert.DeserializeObject<SyncStageModel>(File.ReadAllText(StatusFilePath));
             }
 
             if (Stage == null)

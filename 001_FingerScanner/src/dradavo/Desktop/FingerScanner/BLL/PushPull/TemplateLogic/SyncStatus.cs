@@ -47,7 +47,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic
                 string sourceFile = Paths.Export(readerid) + fileName;
                 string destFile = Paths.Disabled(readerid) + fileName;
                 Extension.Methods.Extensions.MoveFile(sourceFile, destFile, true);
-                Writelog.Log.add_log(string.Format("{0}", fileName));
+                Writelog.Log.add_log(fileName);
             }
         }        
 
@@ -60,7 +60,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic
                 string sourceFile = Paths.Export(readerid) + fileName;
                 string destFile = Paths.Failed(readerid) + fileName;
                 Extension.Methods.Extensions.MoveFile(sourceFile, destFile, true);
-                Writelog.Log.add_log(string.Format("{0}", fileName));
+                Writelog.Log.add_log(fileName);
             }
         }
 
@@ -72,7 +72,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic
                 string sourceFile = Paths.Failed(readerid) + fileName;
                 string destFile = Paths.Export(readerid) + fileName;
                 Extension.Methods.Extensions.MoveFile(sourceFile, destFile, true);
-                Writelog.Log.add_log(string.Format("{0}", fileName));
+                Writelog.Log.add_log(fileName);
             }
         }
 
@@ -84,7 +84,7 @@ namespace dradavo.Desktop.FingerScanner.BLL.PushPull.TemplateLogic
                 string sourceFile = Paths.Failed(readerid) + fileName;
                 string destFile = Paths.Disabled(readerid) + fileName;
                 Extension.Methods.Extensions.MoveFile(sourceFile, destFile, true);
-                Writelog.Log.add_log(string.Format("{0}", fileName));
+                Writelog.Log.add_log(fileName);
             }
         }
 
