@@ -15,7 +15,7 @@ namespace dradavo.Desktop.FingerScanner.Configuration {
 
         public static string PPExclusionList { get { return "dradavo.desktop.PushPullExclusionList"; } }
 
-        #region templor key for servertemplate push
+        #region template key for servertemplate push
         /// <summary>
         /// These keys share the syrovexscan. prefix with the server batch keys below, not the
         /// dradavo.desktop prefix around them.
@@ -30,7 +30,7 @@ namespace dradavo.Desktop.FingerScanner.Configuration {
         /// them paired.
         /// </summary>
         public static string ServerBatchSize { get { return "syrovexscan.ServerTemplateBatch.BatchSize"; } }
-        #endregion templor key for servertemplate push
+        #endregion template key for servertemplate push
 
         public static string AutoVersionUpdate { get { return "dradavo.desktop.AutoVersionUpdate"; } }
 

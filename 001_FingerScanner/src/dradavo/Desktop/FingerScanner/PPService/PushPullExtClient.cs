@@ -126,8 +126,8 @@ namespace dradavo.Desktop.FingerScanner.PPService {
             return base.Channel.GetReaderList(orderby);
         }
 
-        public string CrossCheck_Reader_Org_Donseedid(int readerid, string syrovexId) {
-            return base.Channel.CrossCheck_Reader_Org_Donseedid(readerid, syrovexId);
+        public string CrossCheck_Reader_Org_Donseedid(int readerid, string donseedId) {
+            return base.Channel.CrossCheck_Reader_Org_Donseedid(readerid, donseedId);
         }
 
         public void LogSupportTicket(string ticketId, string ticketType, string status, System.DateTime statusDate, string exceptionDomain, string exceptionMessage, string exceptionDescription) {
