@@ -26,14 +26,12 @@ namespace dradavo.Desktop.FingerScanner.BLL.Abstract
         /// <returns>The file path of created log file</returns>
         public string PerformGetTimeLog()
         {
-            string filePath = "";
             //if its null and its in mock mode, then the find the path for file
             if (timeLogBehaviour == null && AppConfig.EnableMockServices)
             { 
                 // The date parts are zero-padded (yyyyMMddHHmmss), as for the readers' own logs.
-                filePath = Paths.Outbox() + string.Format("{0}_syrovexlog_{1:D4}{2:D2}{3:D2}{4:D2}{5:D2}{6:D2}.dat", 
+                return Paths.Outbox() + string.Format("{0}_syrovexlog_{1:D4}{2:D2}{3:D2}{4:D2}{5:D2}{6:D2}.dat", 
                     currentReader.ScannerIDString, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
-                return filePath;            
             }
             else
                 return timeLogBehaviour.GetTransactionLog(currentReader);

@@ -80,7 +80,7 @@ namespace dradavo.Desktop.FingerScanner.Configuration.Client
                 DateTime now = DateTime.Now;
                 if (lastConfigured != null)
                 {
-                    double diff = (now.Subtract(Convert.ToDateTime(lastConfigured)).TotalHours);
+                    double diff = (now.Subtract(lastConfigured.Value).TotalHours);
                     if (diff >= scanner.currentReader.ReaderConfigUpdateInterval)
                     {
                         UpdateReaderConfigs.TryUpdate(scanner, cmd);

@@ -129,8 +129,6 @@ namespace dradavo.Desktop.FingerScanner.BLL.Extension.Methods
         /// </summary>
         public static string GetUnitId(this ScannerObject scanner)
         {            
-            string id = string.Empty;
-
             if (string.IsNullOrEmpty(ReaderData.Unit?.UnitID))                                
                 return scanner.ScannerIDString;
             else                            
@@ -203,19 +201,19 @@ namespace dradavo.Desktop.FingerScanner.BLL.Extension.Methods
             string returnVal = string.Empty;
             switch (tamsg)
             {
-                case (uint)1:
+                case 1:
                     returnVal = "F1";
                     break;
-                case (uint)2:
+                case 2:
                     returnVal = "F2";
                     break;
-                case (uint)3:
+                case 3:
                     returnVal = "F1";
                     break;
-                case (uint)4:
+                case 4:
                     returnVal = "F2";
                     break;
-                case (uint)0:
+                case 0:
                     returnVal = "250";
                     break;
                 default:
@@ -258,9 +256,8 @@ namespace dradavo.Desktop.FingerScanner.BLL.Extension.Methods
 
         public static void UpdateUI(this int count, bool outsideLoopUpdate )
         {
-            // UInt32.MinValue is 0, so this logs every 100th count, or whenever outsideLoopUpdate
-            // is set.
-            if (count % 100 == UInt32.MinValue || outsideLoopUpdate )
+            // Logs every 100th count, or whenever outsideLoopUpdate is set.
+            if (count % 100 == 0 || outsideLoopUpdate )
                 Writelog.Log.add_log(string.Format("{0} templates processed", count));
         }
     }
