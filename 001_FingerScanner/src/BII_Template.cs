@@ -3,7 +3,8 @@ using System.Security;
 
 /// <summary>
 /// Fixed native template record. Every ByValArray must be assigned an array of exactly its
-/// SizeConst length before marshaling, for example name is 16 bytes and inphase is GlobalParams.PACKED_ARRAY_SIZE bytes.
+/// SizeConst length before marshaling, for example name is 16 bytes and inphase is
+/// GlobalParams.PACKED_ARRAY_SIZE bytes.
 /// </summary>
 public struct BII_Template
 	{
